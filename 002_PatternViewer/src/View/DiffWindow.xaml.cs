@@ -1,0 +1,139 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media;
+using PatternViewer.Model;
+using PatternViewer.Helper;
+
+namespace PatternViewer.View {
+    public partial class DiffWindow : Window, IStatusConsumer {
+        DiffView c1;
+        DiffView c2;
+
+        public DiffWindow(DiffRowCollection ds1, DiffRowCollection ds2, DiffResult dr1, DiffResult dr2, string title1, string title2) {
+            InitializeComponent();
+
+            // Both panes share one handler; whichever pane has focus becomes SelectedView, which
+            // the status bar binds to.
+            border1.IsKeyboardFocusWithinChanged += new DependencyPropertyChangedEventHandler(border_IsKeyboardFocusWithinChanged);
+            border2.IsKeyboardFocusWithinChanged += new DependencyPropertyChangedEventHandler(border_IsKeyboardFocusWithinChanged);
+
+            DataContext = this;
+            c1 = new DiffView();
+            c1.HorizontalAlignment = HorizontalAlignment.Stretch;
+            c1.VerticalAlignment = VerticalAlignment.Stretch;
+            border1.Child = c1;
+            // c1 is hooked before Diff but c2 only after it, so c2's scroll changes made while
+            // Diff fills it are not echoed back to c1.
+            c1.VerticalScrollChangedEvent += new VerticalScrollChanged(PatternViewBase_VerticalScrollChangedEvent);
+
+            c2 = new DiffView();
+            c2.HorizontalAlignment = HorizontalAlignment.Stretch;
+            c2.VerticalAlignment = VerticalAlignment.Stretch;
+            border2.Child = c2;
+
+            Title1.Text = title1;
+            Title2.Text = title2;
+
+            c1.grid.Margin = new Thickness(2);
+            c2.grid.Margin = new Thickness(2);
+            c1.grid.BorderThickness = new Thickness(1, 0, 1, 1);
+            c2.grid.BorderThickness = new Thickness(1, 0, 1, 1);
+
+            // c1 fills both panes and is given c2 as its partner.
+            c1.Diff(ds1, ds2, dr1, dr2, c2);
+
+            c2.VerticalScrollChangedEvent += new VerticalScrollChanged(PatternViewBase_VerticalScrollChangedEvent);
+        }
+
+        public static readonly DependencyProperty SelectedViewProperty =
+                DependencyProperty.Register("SelectedView", typeof(DiffView), typeof(DiffWindow));
+
+        DiffView SelectedView {
+            get { return (DiffView)GetValue(SelectedViewProperty); }
+            set { SetValue(SelectedViewProperty, value); }
+        }
+
+        /// <summary>
+        /// Fires when the bound current row of the selected view changes; null means "show the
+        /// current row, not a highlight".
+        /// </summary>
+        private void OnStatusUpdated(object sender, DataTransferEventArgs args) {
+            OnStatusChange(null);
+        }
+
+        public void DisplayHighlightStatus(PatternViewStatus sender, RowModel row) {
+            OnStatusChange(row);
+        }
+
+        private void OnStatusChange(RowModel row) {
+            // A highlighted row takes precedence and uses its own colours. Otherwise the current
+            // row is shown on the skin's status brush, or both boxes are hidden when there is
+            // none.
+            if (row != null) {
+                txtCurrentRowStatus.Visibility = Visibility.Hidden;
+                txtHighlightRowStatus.Visibility = Visibility.Visible;
+                statusBorder.Background = BrushHelper.GetBrush(row.Background);
+                txtHighlightRowStatus.Foreground = BrushHelper.GetBrush(row.Foreground);
+                DisplayStatus(row, txtHighlightRowStatus);
+            } else {
+                if (SelectedView != null && SelectedView.Status.CurrentRow != null) {
+                    txtHighlightRowStatus.Visibility = Visibility.Hidden;
+                    txtCurrentRowStatus.Visibility = Visibility.Visible;
+                    statusBorder.Background = (Brush)FindResource(new ComponentResourceKey(typeof(Odyssey.Controls.Skins), "StatusBarBgBrush"));
+                    txtCurrentRowStatus.Foreground = Brushes.Black;
+                    DisplayStatus(SelectedView.Status.CurrentRow, txtCurrentRowStatus);
+                } else {
+                    statusBorder.Background = (Brush)FindResource(new ComponentResourceKey(typeof(Odyssey.Controls.Skins), "StatusBarBgBrush"));
+                    txtCurrentRowStatus.Visibility = Visibility.Hidden;
+                    txtHighlightRowStatus.Visibility = Visibility.Hidden;
+                }
+            }
+        }
+
+        private void DisplayStatus(RowModel row, RichTextBox tb) {
+            FlowDocument d = new FlowDocument();
+            Paragraph p = new Paragraph();
+            d.Blocks.Add(p);
+            if (row != null) {
+                // Shows only the first two cells, so the row must have at least two.
+                Run r = new Run(row.Cells[0] + " " + row.Cells[1]);
+                p.Inlines.Add(r);
+            }
+
+            tb.Document = d;
+        }
+
+        void border_IsKeyboardFocusWithinChanged(object sender, DependencyPropertyChangedEventArgs e) {
+            Border b = (Border)sender;
+            SelectedView = (DiffView)b.Child;
+
+            Title1.FontWeight = border1.IsKeyboardFocusWithin ? FontWeights.Bold : FontWeights.Normal;
+            Title2.FontWeight = border2.IsKeyboardFocusWithin ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        /// <summary>
+        /// Mirrors the offset to the other pane so both scroll together.
+        /// </summary>
+        void PatternViewBase_VerticalScrollChangedEvent(object sender, int verticalOffset) {
+            PatternViewBase p = (PatternViewBase)sender;
+            if (p == c1) {
+                c2.SetVerticalScrollOffset(verticalOffset);
+            } else {
+                c1.SetVerticalScrollOffset(verticalOffset);
+            }
+        }
+
+        private void OnDiff(object sender, ExecutedRoutedEventArgs e) {
+        }
+
+        private void OnCopyDiffRows(object sender, ExecutedRoutedEventArgs e) {
+            // Assumes the copy command comes from one of the DiffView panes; any other source
+            // fails the cast.
+            DiffView w = (DiffView)e.Source;
+            w.CopyDiffRows();
+        }
+    }
+}

@@ -1,0 +1,1 @@
+using System;using System.Collections.Generic;using System.Linq;using System.Text;namespace PatternViewer.Model {public class FileStatus {public FileStatus(){}public long Pos { get; set; }public bool Error { get; set; }}}
