@@ -61,7 +61,7 @@ namespace CustomAction
 				string fName = System.IO.Path.Combine(targetDir, "SetupClasses.dll");
 				// File.Delete does not throw when the file is absent.
 				File.Delete(fName);
-				fName = System.IO.Path.Combine(targetDir, "CustomActon.InstallState");
+				fName = System.IO.Path.Combine(targetDir, "CustomAction.InstallState");
 				if (File.Exists(fName))
 				{
 					File.Delete(fName);
