@@ -1,0 +1,40 @@
+// Stand-in for the Xceed DataGrid for WPF, written from the program's use of it: scroll viewer, theme and its converter.
+using System.ComponentModel;
+using System.Globalization;
+using System.Windows.Controls;
+
+namespace Xceed.Wpf.DataGrid.Views
+{
+    public class TableViewScrollViewer : ScrollViewer
+    {
+    }
+
+    public class Theme
+    {
+        private readonly string name;
+
+        internal Theme(string name)
+        {
+            this.name = name;
+        }
+
+        public override string ToString()
+        {
+            return name;
+        }
+    }
+}
+
+namespace Xceed.Wpf.DataGrid.Markup
+{
+    using Xceed.Wpf.DataGrid.Views;
+
+    public class ThemeConverter : TypeConverter
+    {
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            string name = value as string;
+            return name != null ? new Theme(name) : base.ConvertFrom(context, culture, value);
+        }
+    }
+}
