@@ -223,7 +223,7 @@ namespace PatternViewer.Model
 		{
 			get
 			{
-				return "images/find16.png";
+				return "/View/images/find16.png";
 			}
 		}
 		public override string ToolTipTitle
