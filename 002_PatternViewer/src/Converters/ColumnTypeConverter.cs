@@ -17,15 +17,13 @@ namespace PatternViewer.Converters
             }
 
             ColumnInfo.ColumnType colType = (ColumnInfo.ColumnType)value;
-            // Calculated has no list index here, so it reaches the exception below even though
-            // ConvertBack can produce it from index 3.
             switch (colType)
             {
-                case ColumnInfo.ColumnType.Exp:
+                case ColumnInfo.ColumnType.Fixed:
                     return 0;
-                case ColumnInfo.ColumnType.Virtual:
+                case ColumnInfo.ColumnType.PreRegEx:
                     return 1;
-                case ColumnInfo.ColumnType.ML:
+                case ColumnInfo.ColumnType.PostRegEx:
                     return 2;
             }
 
@@ -36,18 +34,16 @@ namespace PatternViewer.Converters
         {
             int sel = (int)value;
 
-            // Indices map to list positions: 0 Exp, 1 Virtual, 2 ML, 3 Calculated; any other index
+            // Indices map to list positions: 0 Fixed, 1 PreRegEx, 2 PostRegEx; any other index
             // throws.
             switch (sel)
             {
                 case 0:
-                    return ColumnInfo.ColumnType.Exp;
+                    return ColumnInfo.ColumnType.Fixed;
                 case 1:
-                    return ColumnInfo.ColumnType.Virtual;
+                    return ColumnInfo.ColumnType.PreRegEx;
                 case 2:
-                    return ColumnInfo.ColumnType.ML;
-                case 3:
-                    return ColumnInfo.ColumnType.Calculated;
+                    return ColumnInfo.ColumnType.PostRegEx;
             }
 
             throw (new Exception("Unknown Column Type"));

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Data;
 using PatternViewer.Model;
 using System.Windows;
-using PatternViewer.Model.Exp;
+using static PatternViewer.Model.Exp;
 
 namespace PatternViewer.Converters
 {
@@ -16,14 +16,15 @@ namespace PatternViewer.Converters
                 return DependencyProperty.UnsetValue;
             }
 
-            // List positions are 0 Exp, 1 Wyz, 2 Gin; ConvertBack must keep the same order.
+            // List positions are 0 Text, 1 WildCard, 2 RegularExpression; ConvertBack must keep
+            // the same order.
             switch ((ExpType)value)
             {
-                case ExpType.Exp:
+                case ExpType.Text:
                     return 0;
-                case ExpType.Wyz:
+                case ExpType.WildCard:
                     return 1;
-                case ExpType.Gin:
+                case ExpType.RegularExpression:
                     return 2;
             }
 
@@ -37,11 +38,11 @@ namespace PatternViewer.Converters
             switch (sel)
             {
                 case 0:
-                    return ExpType.Exp;
+                    return ExpType.Text;
                 case 1:
-                    return ExpType.Wyz;
+                    return ExpType.WildCard;
                 case 2:
-                    return ExpType.Gin;
+                    return ExpType.RegularExpression;
             }
 
             throw (new Exception("Unknown Expression Type"));

@@ -121,7 +121,7 @@ namespace PatternViewer.Helper {
                 n.Selected = true;
                 n.Exp = new Exp();
                 n.Exp.MatchCase = false;
-                n.Exp.Type = Exp.ExpType.Regex;
+                n.Exp.Type = Exp.ExpType.RegularExpression;
                 n.Exp.Text = @"\d";
 
                 p.Variables.Add(n);

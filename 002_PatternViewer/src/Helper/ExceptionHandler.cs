@@ -16,9 +16,6 @@ namespace PatternViewer.Helper
         {
             Log.Error(message, e);
             MessageBox.Show(MainWindow.Default, message + "\r\n" + e.Message + "\r\nPlease report error by sending an email to support@product.example. Please attach contents of log file to the email.\r\nLog file is located at " + ConfigHelper.Default.DataDir, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-            // Always rethrows after the dialog, so callers never resume normally after calling
-            // this; the exception keeps propagating to their own handlers.
-            throw e;
         }
     }
 }

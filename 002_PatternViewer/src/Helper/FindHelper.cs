@@ -20,7 +20,7 @@ namespace PatternViewer.Helper
     {
         ILog Log = LogManager.GetLogger(typeof(FindHelper));
         /// <summary>
-        /// Splits every cell of the row into alternating Outside and Inside runs for highlighting,
+        /// Splits every cell of the row into alternating Normal and Match runs for highlighting,
         /// followed by a Delimiter entry holding the cell's ending delimiter.
         /// </summary>
         public List<MatchText> Matches(IRowCollection dataSource, ICollection<FindBase> fss, RowModel row)
@@ -48,36 +48,34 @@ namespace PatternViewer.Helper
                 }
                 CellModel cell = dataColumns.GetCell(row, i);
                 char[] charArray = cell.Content.ToCharArray();
-                MatchText mt = new MatchText(MatchText.MatchType.Outside, "");
+                MatchText mt = new MatchText(MatchText.MatchType.Normal, "");
                 StringBuilder sb = new StringBuilder();
                 for (int j = 0; j < charArray.Length; j++)
                 {
                     bool flag = false;
                     foreach (Match match in matches)
                     {
-                        // The end test is inclusive, so the character just after each match is
-                        // also marked Inside.
-                        if (j >= match.Index && j <= match.Index + match.Length)
+                        if (j >= match.Index && j < match.Index + match.Length)
                         {
                             flag = true;
                             break;
                         }
                     }
-                    if (flag && mt.Type == MatchText.MatchType.Outside)
+                    if (flag && mt.Type == MatchText.MatchType.Normal)
                     {
-                        // Leaving a run closes it. The first entry may be an empty Outside run
+                        // Leaving a run closes it. The first entry may be an empty Normal run
                         // when a match begins at position 0.
                         mt.Text = sb.ToString();
                         sb.Length = 0;
                         texts.Add(mt);
-                        mt = new MatchText(MatchText.MatchType.Inside, "");
+                        mt = new MatchText(MatchText.MatchType.Match, "");
                     }
-                    else if (!flag && mt.Type == MatchText.MatchType.Inside)
+                    else if (!flag && mt.Type == MatchText.MatchType.Match)
                     {
                         mt.Text = sb.ToString();
                         sb.Length = 0;
                         texts.Add(mt);
-                        mt = new MatchText(MatchText.MatchType.Outside, "");
+                        mt = new MatchText(MatchText.MatchType.Normal, "");
                     }
                     sb.Append(charArray[j]);
                 }

@@ -265,7 +265,7 @@ namespace PatternViewer.Helper
                     }
                     // The expand state is set after the children are processed, because promotions
                     // can move children to lastRow.
-                    lastRow.ExpandState = lastRow.SubItems.Count == 0 ? ExpandState.NoDetails : ExpandState.Expanded;
+                    lastRow.ExpandState = lastRow.SubItems.Count == 0 ? ExpandState.None : ExpandState.Expanded;
                 }
             }
             finally
@@ -290,12 +290,12 @@ namespace PatternViewer.Helper
             {
                 row.Index = index;
                 row.DisplayIndex = index++;
-                row.ExpandState = row.SubItems.Count == 0 ? ExpandState.NoDetails : ExpandState.Expanded;
+                row.ExpandState = row.SubItems.Count == 0 ? ExpandState.None : ExpandState.Expanded;
                 foreach (RowModel child in row.SubItems)
                 {
                     child.Index = index;
                     child.DisplayIndex = index++;
-                    child.ExpandState = ExpandState.NoDetails;
+                    child.ExpandState = ExpandState.None;
                 }
             }
             dataSource.Refresh();
@@ -304,7 +304,7 @@ namespace PatternViewer.Helper
         /// <summary>
         /// Index is numbered depth-first as in the overload above, but DisplayIndex comes from the
         /// order the grid shows, through UpdateDisplayIndex. An existing Expanded or collapsed
-        /// state is kept, and only NoDetails is changed.
+        /// state is kept, and only None is changed.
         /// </summary>
         public static void RefreshModel(IRowCollection dataSource, DataGridControl grid)
         {
@@ -320,11 +320,11 @@ namespace PatternViewer.Helper
                     {
                         grid.CollapseDetails(row);
                     }
-                    row.ExpandState = ExpandState.NoDetails;
+                    row.ExpandState = ExpandState.None;
                 }
                 else
                 {
-                    if (row.ExpandState == ExpandState.NoDetails)
+                    if (row.ExpandState == ExpandState.None)
                     {
                         row.ExpandState = ExpandState.Expanded;
                     }
@@ -333,7 +333,7 @@ namespace PatternViewer.Helper
                 foreach (RowModel child in row.SubItems)
                 {
                     child.Index = index++;
-                    child.ExpandState = ExpandState.NoDetails;
+                    child.ExpandState = ExpandState.None;
                 }
             }
             ModelHelper.UpdateDisplayIndex(grid);
@@ -527,11 +527,11 @@ namespace PatternViewer.Helper
             {
                 MainWindow.Default.Busy = true;
                 if (view.DataSource.Count == 0) return;
-                // An index past the end is clamped to the last top-level position. Busy is reset
+                // An index past the end is clamped to the last row. Busy is reset
                 // in the finally block, including on the early return.
                 if (index >= view.DataSource.TotalRowCount)
                 {
-                    index = view.DataSource.Count - 1;
+                    index = view.DataSource.TotalRowCount - 1;
                 }
                 RowModel row = null;
                 foreach (RowModel r in view.DataSource.IterateDetails(true))

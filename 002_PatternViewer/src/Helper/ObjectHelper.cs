@@ -180,16 +180,15 @@ namespace PatternViewer.Helper
                     {
                         // Reading Exp.RegEx is done only for its side effect. If it throws for a
                         // bad pattern, the user gets a warning and the column is kept.
-                        if (col.Type == ColumnInfo.ColumnType.Regex ||
-                            col.Type == ColumnInfo.ColumnType.AssertionRegex)
+                        if (col.Type == ColumnInfo.ColumnType.PostRegEx ||
+                            col.Type == ColumnInfo.ColumnType.PreRegEx)
                         {
-                            string cols = col.Exp.RegEx;
+                            text = col.Exp.Text;
+                            System.Text.RegularExpressions.Regex cols = col.Exp.RegEx;
                         }
                     }
                     catch (Exception e)
                     {
-                        // The text variable is never assigned, so this message never includes the
-                        // column text.
                         string msg = "Error in Regular Expression While reading column:" +
                                      "Text=" + text +
                                      "\r\n" +

@@ -82,8 +82,8 @@ namespace PatternViewer.Helper
     }
 
     /// <summary>
-    /// Any ExpandState other than Hidden counts as expanded; expanded rows sort ahead of hidden
-    /// ones, then by Index.
+    /// Any ExpandState other than None counts as expanded; expanded rows sort ahead of those
+    /// with no sub-rows, then by Index.
     /// </summary>
     class ExpandedSortHelper : IComparer
     {
@@ -92,8 +92,8 @@ namespace PatternViewer.Helper
             var sortAX = (RowModel)x;
             var sortDY = (RowModel)y;
 
-            var left = !(sortAX.ExpandState == ExpandState.Hidden);
-            var right = !(sortDY.ExpandState == ExpandState.Hidden);
+            var left = !(sortAX.ExpandState == ExpandState.None);
+            var right = !(sortDY.ExpandState == ExpandState.None);
 
             // The same instance compares equal before any state is checked, keeping Compare(x, x)
             // at 0.

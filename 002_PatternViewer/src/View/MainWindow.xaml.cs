@@ -24,8 +24,6 @@ namespace PatternViewer.View
     using log4net.Config;
     using System.Windows.Threading;
 
-    public delegate void VerticalScrollChanged(object sender,int verticalOffset);
-    
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
@@ -318,8 +316,8 @@ namespace PatternViewer.View
             get
             {
                 return new ComparisonType[] {
-                    ComparisonType.DISABLED,
-                    ComparisonType.NORMAL
+                    ComparisonType.String,
+                    ComparisonType.Number
                 };
             }
         }
@@ -882,7 +880,7 @@ namespace PatternViewer.View
         }
 
         /// <summary>
-        /// Matches of type YELLOW are written in bold and underlined. A null list gives an empty
+        /// Matches of type Match are written in bold and underlined. A null list gives an empty
         /// document.
         /// </summary>
         void DisplayStatus(IList<MatchText> status, RichTextBox tb)
@@ -896,7 +894,7 @@ namespace PatternViewer.View
                 foreach (var mt in status)
                 {
                     Run r = new Run(mt.Text);
-                    if (mt.Type == MatchText.MatchType.YELLOW)
+                    if (mt.Type == MatchText.MatchType.Match)
                     {
                         r.FontWeight = FontWeights.Bold;
                         r.TextDecorations = TextDecorations.Underline;
@@ -1809,9 +1807,9 @@ namespace PatternViewer.View
         {
             switch ((string)cbQuickFindExpressionType.SelectedItem)
             {
-                case "Normal Text": return Exp.ExpType.NORMAL;
-                case "Wild Cards": return Exp.ExpType.WILDCARD;
-                case "Regular Expression": return Exp.ExpType.REGULAR;
+                case "Normal Text": return Exp.ExpType.Text;
+                case "Wild Cards": return Exp.ExpType.WildCard;
+                case "Regular Expression": return Exp.ExpType.RegularExpression;
             }
 
             throw new Exception("Unknown ExpressionType");

@@ -13,7 +13,7 @@ using Odyssey.Controls;
 using Xceed.Wpf.DataGrid;
 using Xceed.Wpf.DataGrid.Views;
 
-using PatternViewer.Converter;
+using PatternViewer.Converters;
 using PatternViewer.Helper;
 using PatternViewer.Model;
 
@@ -32,7 +32,7 @@ namespace PatternViewer.View
             ColumnSet colSet = file.Columns;
             RowCollection ds = new RowCollection() { Columns = colSet };
             DataSource = ds;
-            MarkerBar markerBar = CreateMarkerBar(bookMarks, "images/bookmarksmarker16.png", (ContextMenu)MainWindow.Default.FindResource("BookmarksMarkerContextMenu"));
+            MarkerBar markerBar = CreateMarkerBar(bookMarks, "/View/images/bookmarksmarker16.png", (ContextMenu)MainWindow.Default.FindResource("BookmarksMarkerContextMenu"));
             AddMarkerBar(markerBar);
 
             // The grid starts with Immediate item scrolling.
@@ -295,9 +295,9 @@ namespace PatternViewer.View
                  else
                      ds.AddItem(mrow, dataRow);
                  // This is recomputed on every line, so a parent ends as Expanded once it has
-                 // gained a child and stays Leaf otherwise. For example, lines A, a1, B leave A
-                 // Expanded and B a Leaf.
-                 mrow.ExpandState = (mrow.SubItems.Count == 0) ? ExpandState.Leaf : ExpandState.Expanded;
+                 // gained a child and stays None otherwise. For example, lines A, a1, B leave A
+                 // Expanded and B None.
+                 mrow.ExpandState = (mrow.SubItems.Count == 0) ? ExpandState.None : ExpandState.Expanded;
                  if (!hasNotes)
                     hasNotes = !String.IsNullOrEmpty(dataRow.Notes);
                 // Bookmarks already stored in the loaded text are registered so the marker bar and
@@ -843,8 +843,8 @@ namespace PatternViewer.View
                 fb.MarkerBar = null;
                 foreach (Find f in fb.Finds)
                 {
-                    fb.View = null;
-                    fb.MarkerBar = null;
+                    f.View = null;
+                    f.MarkerBar = null;
                 }
             }
             // Marker bar and view references are dropped so the finds and bookmarks no longer

@@ -479,7 +479,7 @@ namespace PatternViewer.View
             {
                 FindSet set = ObjectHelper.Clone((FindSet)copiedObject);
                 finds.Add(set);
-                new VisualHelper().SetSelectedItem(null, set, tvFinds);
+                new VisualHelper().SetSelectedItem(null, set, (TreeViewItem)tvFinds.Items[0]);
             }
             else
             {
@@ -494,7 +494,7 @@ namespace PatternViewer.View
                 {
                     finds.Add(find);
                 }
-                new VisualHelper().SetSelectedItem(set, find , tvFinds);
+                new VisualHelper().SetSelectedItem(set, find , (TreeViewItem)tvFinds.Items[0]);
             }
         }
     }
