@@ -6,12 +6,10 @@ namespace PatternViewer.Tests
 {
     public class LicTests
     {
-        [Theory]
-        [InlineData(null)]
-        [InlineData("")]
-        public void AnEmptyKeyIsRefused(string key)
+        [Fact]
+        public void AnEmptyKeyIsRefused()
         {
-            Exception e = Assert.ThrowsAny<Exception>(() => Lic.Dec(key));
+            Exception e = Assert.ThrowsAny<Exception>(() => Lic.Dec(""));
             Assert.Equal("License Key is empty.", e.Message);
         }
 

@@ -266,6 +266,10 @@ namespace PatternViewer.View
                 }
             };
             this.Dispatcher.BeginInvoke(a);
+            // Columns of a view change without notice, so the combos over them are refilled here.
+            cbQuickFindColumn.GetBindingExpression(ItemsControl.ItemsSourceProperty).UpdateTarget();
+            cbDiffColumns1.ItemsSource = SelectedView1 == null ? null : SelectedView1.Columns.Columns;
+            cbDiffColumns2.ItemsSource = SelectedView2 == null ? null : SelectedView2.Columns.Columns;
 
             InitFindControls();
         }
@@ -975,6 +979,8 @@ namespace PatternViewer.View
             item.Header = props.Title;
 
             PatternView pv = new PatternView(props);
+            pv.grid.FontFamily = preferences.FontFamily;
+            pv.grid.FontSize = preferences.FontSize;
             pv.HorizontalAlignment = HorizontalAlignment.Stretch;
             pv.VerticalAlignment = VerticalAlignment.Stretch;
             item.Content = pv;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Windows;
 using PatternViewer.Helper;
 using PatternViewer.Model;
@@ -10,10 +9,8 @@ namespace PatternViewer.View
     /// The status of one view: its current row, the row hovered on a marker bar, and a short
     /// message.
     /// </summary>
-    public class PatternViewStatus : INotifyPropertyChanged
+    public class PatternViewStatus : PropertyNotifier
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
         PatternViewBase view;
         RowModel currentRow;
         RowModel highlightRow;
@@ -67,14 +64,6 @@ namespace PatternViewer.View
         public IList<MatchText> GetMatches(RowModel row)
         {
             return new FindHelper().Matches(view.DataSource, view.Properties.Finds, row);
-        }
-
-        void NotifyPropertyChanged(string name)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(name));
-            }
         }
     }
 }
