@@ -50,7 +50,8 @@ namespace Xceed.Wpf.DataGrid
     /// <summary>
     /// Shows the header rows of View.FixedHeaders and then one DataRow per item of ItemsSource,
     /// each expanded item followed by its detail rows (from the view's first detail description,
-    /// with the first detail configuration's columns), all inside a TableViewScrollViewer.
+    /// with the first detail configuration's columns), all inside a TableViewScrollViewer that
+    /// scrolls by rows: its vertical offsets count rows, as the program's tail scrolling expects.
     /// </summary>
     public class DataGridControl : ItemsControl, INotifyPropertyChanged
     {
@@ -61,9 +62,9 @@ namespace Xceed.Wpf.DataGrid
         private readonly HashSet<object> expanded = new HashSet<object>();
         private readonly Dictionary<object, DataRow> rows = new Dictionary<object, DataRow>();
         private readonly StackPanel content = new StackPanel();
-        private readonly StackPanel rowsPanel = new StackPanel();
         private readonly NotifyCollectionChangedEventHandler detailsChanged;
         private List<ColumnManagerRow> headers;
+        private int firstRow;
         private TableViewScrollViewer scrollViewer;
         private object globalCurrentItem;
         private bool rebuildPending;
@@ -86,11 +87,11 @@ namespace Xceed.Wpf.DataGrid
                 InvalidateRows();
             };
             ClipboardExporters = new ArrayList();
-            content.Children.Add(rowsPanel);
 
             FrameworkElementFactory viewer = new FrameworkElementFactory(typeof(TableViewScrollViewer), "PART_ScrollViewer");
             viewer.SetValue(ScrollViewer.HorizontalScrollBarVisibilityProperty, ScrollBarVisibility.Auto);
             viewer.SetValue(ScrollViewer.VerticalScrollBarVisibilityProperty, ScrollBarVisibility.Auto);
+            viewer.SetValue(ScrollViewer.CanContentScrollProperty, true);
             FrameworkElementFactory border = new FrameworkElementFactory(typeof(Border));
             border.SetValue(Border.BorderBrushProperty, new TemplateBindingExtension(BorderBrushProperty));
             border.SetValue(Border.BorderThicknessProperty, new TemplateBindingExtension(BorderThicknessProperty));
@@ -224,7 +225,7 @@ namespace Xceed.Wpf.DataGrid
             if (headers == null) CreateHeaders();
             foreach (ColumnManagerRow header in headers) header.Fill(this, Columns);
             rows.Clear();
-            rowsPanel.Children.Clear();
+            content.Children.RemoveRange(firstRow, content.Children.Count - firstRow);
             IEnumerable items = ItemsSource;
             if (items == null) return;
             ColumnCollection detailColumns = DetailConfigurations.Count > 0 ? DetailConfigurations[0].Columns : Columns;
@@ -247,7 +248,7 @@ namespace Xceed.Wpf.DataGrid
             row.Fill(context, item, columns);
             row.IsCurrent = item == globalCurrentItem;
             rows[item] = row;
-            rowsPanel.Children.Add(row);
+            content.Children.Add(row);
         }
 
         private void CreateHeaders()
@@ -258,9 +259,10 @@ namespace Xceed.Wpf.DataGrid
             {
                 UIElement header = template.LoadContent() as UIElement;
                 if (header == null) continue;
-                content.Children.Insert(content.Children.Count - 1, header);
+                content.Children.Add(header);
                 if (header is ColumnManagerRow) headers.Add((ColumnManagerRow)header);
             }
+            firstRow = content.Children.Count;
         }
 
         private void BringIntoViewLater(DataRow row)

@@ -135,6 +135,11 @@ namespace PatternViewer.Tests
             Assert.Equal("   at Foo()", dated.Head.SubItems.Head.Cells[4]);
             Assert.Same(dated.Head, dated.Head.SubItems.Head.Parent);
             Assert.Equal("INFO", dated.Head.Cells[2]);
+
+            // A Fixed column longer than the line leaves the rest of the line empty, not null.
+            ColumnSet fixedSet = LineSet();
+            fixedSet.Columns.Insert(0, new ColumnInfo() { Id = "date", Type = ColumnInfo.ColumnType.Fixed, Width = 40 });
+            Assert.Equal(new[] { Lines[1], "", "", "" }, Parse(new[] { Lines[1] }, fixedSet).Head.Cells);
         }
     }
 }

@@ -64,6 +64,13 @@ namespace PatternViewer.Tests
 
             Assert.Equal(new[] { "a", "b", "c" }, Walk(rc));
             Assert.Equal(3, rc.Count);
+            // Both neighbours link to the new row: removing c keeps b, and a row after the last
+            // one is the new tail that appends follow.
+            rc.Remove(rc.Tail);
+            rc.InsertAfter(rc.Tail, Row("d"));
+            rc.AddItem(null, Row("e"));
+            Assert.Equal(new[] { "a", "b", "d", "e" }, Walk(rc));
+            Assert.Equal("b", rc.Tail.Previous.Previous.Cells[0]);
             Assert.ThrowsAny<System.Exception>(() => rc.InsertAfter(rc.Head, rc.Tail));
             Assert.ThrowsAny<System.Exception>(() => rc.InsertAfter(null, Row("x")));
         }

@@ -17,7 +17,8 @@ namespace PatternViewer.Helper
         /// <summary>
         /// Reads from status.Pos to the end of the file and moves Pos to where reading stopped, so
         /// a tail reads only what was appended. A file that cannot be read gives no lines and sets
-        /// status.Error. The file stays open to its writer while it is read.
+        /// status.Error. The file stays open to its writer while it is read. Text is read as UTF-8
+        /// (unless it has a byte-order mark), the encoding MainWindow.SaveFile writes.
         /// </summary>
         public IList<string> Load(string path, FileStatus status)
         {
@@ -27,7 +28,7 @@ namespace PatternViewer.Helper
                 using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     fs.Seek(status.Pos, SeekOrigin.Begin);
-                    StreamReader reader = new StreamReader(fs, Encoding.Default, true);
+                    StreamReader reader = new StreamReader(fs, Encoding.UTF8, true);
                     ReadLines(reader, lines);
                     status.Pos = fs.Position;
                 }

@@ -104,7 +104,8 @@ namespace PatternViewer.Helper
                     // The note column takes whatever text is left, unparsed.
                     if (cnt == columns.Count - 2) // note column
                     {
-                        values[++cellIndex] = remainder;
+                        // A Fixed column longer than the line leaves remainder null.
+                        values[++cellIndex] = remainder ?? "";
                         break;
                     }
                     // If the text runs out before the note column, the line does not match the
@@ -527,11 +528,12 @@ namespace PatternViewer.Helper
             {
                 MainWindow.Default.Busy = true;
                 if (view.DataSource.Count == 0) return;
-                // An index past the end is clamped to the last row. Busy is reset
-                // in the finally block, including on the early return.
-                if (index >= view.DataSource.TotalRowCount)
+                // An index past the end is clamped to the last row shown (display indexes, like
+                // the bar's scale, count visible rows). Busy is reset in the finally block,
+                // including on the early return.
+                if (index >= view.VisibleRowCount)
                 {
-                    index = view.DataSource.TotalRowCount - 1;
+                    index = view.VisibleRowCount - 1;
                 }
                 RowModel row = null;
                 foreach (RowModel r in view.DataSource.IterateDetails(true))

@@ -130,9 +130,9 @@ namespace PatternViewer.View {
         }
 
         private void OnCopyDiffRows(object sender, ExecutedRoutedEventArgs e) {
-            // Assumes the copy command comes from one of the DiffView panes; any other source
-            // fails the cast.
-            DiffView w = (DiffView)e.Source;
+            // From inside a pane e.Source is the pane's grid, not the pane, so the pane that last
+            // had the focus is used; before any pane had it, the left one.
+            DiffView w = SelectedView ?? c1;
             w.CopyDiffRows();
         }
     }

@@ -1504,15 +1504,17 @@ namespace PatternViewer.View
 
         /// <summary>
         /// The chosen variable set is remembered by id. If it was deleted in the dialog, the
-        /// default set is selected instead. A cancelled dialog changes nothing.
+        /// default set is selected instead. A cancelled dialog changes nothing, unless its Apply
+        /// already stored new sets.
         /// </summary>
         private void OnEditPatterns(object sender, ExecutedRoutedEventArgs e)
         {
             Log.Info("Edit vars");
             VariableSet vs = cbDiffVariables.SelectedItem as VariableSet;
             string cur = vs.Id;
+            var sets = VariableSet.AllVariableSets;
             PatternWindow pw = new PatternWindow();
-            if (pw.ShowDialog() == false) return;
+            if (pw.ShowDialog() == false && sets == VariableSet.AllVariableSets) return;
             cbDiffVariables.ItemsSource = VariableSet.AllVariableSets;
             ConfigHelper.Default.SaveVariables();
             if (VariableSet.GetVariableSet(cur) == null)

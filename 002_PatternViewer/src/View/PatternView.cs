@@ -234,6 +234,8 @@ namespace PatternViewer.View
         public void Load()
         {
             properties.ClearFileStatus();
+            // A recent file may name a column set removed since; it then gets the default set.
+            properties.RefreshColumns();
             FileHelper fh = new FileHelper();
             ColumnSet cs = ColumnSet.GetColumnSet(properties.ColumnSetId);
             IList<string> rows = null;

@@ -262,15 +262,14 @@ namespace PatternViewer.View {
         }
 
         /// <summary>
-        /// For a sub-row the index is its position within its parent's SubItems, not within the
-        /// whole data source. -1 means there is no current item.
+        /// The current row's Index (sub-rows counted), the number a Find's Start and End are
+        /// compared with. -1 means there is no current item.
         /// </summary>
         public int GlobalCurrentItemIndex {
             get {
                 RowModel row = GlobalCurrentItem;
                 if (row == null) return -1;
-                if (row.Parent != null) return row.Parent.SubItems.IndexOf(row);
-                return ((IRowSet)DataSource).IndexOf(row);
+                return row.Index;
             }
         }
 

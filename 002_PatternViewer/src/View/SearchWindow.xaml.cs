@@ -177,6 +177,8 @@ namespace PatternViewer.View
             find.Foreground = "#FFC0C0C0";
             find.Background = "#FF505050";
             find.ColumnId = view.Columns.DefaultColumn.Id;
+            // Applied at once, like a new set: only selected finds are run.
+            find.Selected = true;
             if (set == null)
             {
                 finds.Add(find);
@@ -478,6 +480,11 @@ namespace PatternViewer.View
             if (copiedObject is FindSet)
             {
                 FindSet set = ObjectHelper.Clone((FindSet)copiedObject);
+                // The clone shares its finds' match lists with the original (see btLoad_Click).
+                foreach (Find f in set.Finds)
+                {
+                    f.ResetMatches();
+                }
                 finds.Add(set);
                 new VisualHelper().SetSelectedItem(null, set, (TreeViewItem)tvFinds.Items[0]);
             }
@@ -489,6 +496,7 @@ namespace PatternViewer.View
                 {
                     set = (FindSet)tvFinds.SelectedItem;
                     set.Finds.Add(find);
+                    find.Parent = set;
                 }
                 else
                 {
