@@ -26,7 +26,7 @@ namespace Xceed.Wpf.DataGrid
         public double Width { get; set; }
         public double MinWidth { get; set; }
         public DataTemplate CellContentTemplate { get; set; }
-        public bool ShowInColumnChooser { get; set; }
+        public bool ShowInColumnChooser { get; set; } = true;
         public bool ReadOnly { get; set; }
         public bool IsMainColumn { get; set; }
         public TextWrapping TextWrapping { get; set; }

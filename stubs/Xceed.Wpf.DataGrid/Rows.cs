@@ -10,7 +10,8 @@ using System.Windows.Media;
 namespace Xceed.Wpf.DataGrid
 {
     /// <summary>
-    /// Shows one title per visible column; a click on a title sorts the grid by that column.
+    /// Shows one title per visible column; a click on a title sorts the grid by that column, and a
+    /// right click opens the column chooser.
     /// </summary>
     public class ColumnManagerRow : Control
     {
@@ -38,8 +39,17 @@ namespace Xceed.Wpf.DataGrid
         internal void Fill(DataGridControl grid, IEnumerable<Column> columns)
         {
             panel.Children.Clear();
+            // A right click on the titles opens the column chooser: a check for each column shown in it.
+            ContextMenu chooser = new ContextMenu();
             foreach (Column column in columns)
             {
+                if (column.ShowInColumnChooser)
+                {
+                    Column chosen = column;
+                    MenuItem item = new MenuItem { Header = column.Title, HeaderTemplate = column.TitleTemplate, IsCheckable = true, IsChecked = column.Visible };
+                    item.Click += delegate { chosen.Visible = item.IsChecked; };
+                    chooser.Items.Add(item);
+                }
                 if (!column.Visible) continue;
                 Column sortColumn = column;
                 Border title = new Border
@@ -53,6 +63,7 @@ namespace Xceed.Wpf.DataGrid
                 title.MouseLeftButtonUp += delegate { grid.SortBy(sortColumn); };
                 panel.Children.Add(title);
             }
+            ContextMenu = chooser;
         }
     }
 
