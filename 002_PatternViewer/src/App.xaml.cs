@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Resources;
 using log4net;
-using log4net.Appender;
 
 /// <summary>
 /// Interaction logic for App.xaml

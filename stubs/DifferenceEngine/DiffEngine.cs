@@ -28,20 +28,16 @@ namespace DifferenceEngine
     }
 
     /// <summary>
-    /// One run of the report. The index of the side a run does not touch is -1.
+    /// One run of the report: Length rows with the same status.
     /// </summary>
     public class DiffSpan
     {
         public DiffStatus Status { get; private set; }
-        public int SourceIndex { get; private set; }
-        public int DestIndex { get; private set; }
         public int Length { get; private set; }
 
-        internal DiffSpan(DiffStatus status, int sourceIndex, int destIndex, int length)
+        internal DiffSpan(DiffStatus status, int length)
         {
             Status = status;
-            SourceIndex = sourceIndex;
-            DestIndex = destIndex;
             Length = length;
         }
     }
@@ -103,12 +99,12 @@ namespace DifferenceEngine
             {
                 if (i < n && destOf[i] < 0) continue;
                 int j = i < n ? destOf[i] : m;
-                AddChange(si, i - si, di, j - di);
+                AddChange(i - si, j - di);
                 if (i == n) break;
 
                 int len = 1;
                 while (i + len < n && destOf[i + len] == j + len) len++;
-                report.Add(new DiffSpan(DiffStatus.NoChange, i, j, len));
+                report.Add(new DiffSpan(DiffStatus.NoChange, len));
                 i += len - 1;
                 si = i + 1;
                 di = j + len;
@@ -127,12 +123,12 @@ namespace DifferenceEngine
         /// A gap between unchanged runs: the overlap of the deleted and added rows is a replace, and
         /// the longer side's remainder a delete or an add.
         /// </summary>
-        void AddChange(int source, int sourceLength, int dest, int destLength)
+        void AddChange(int sourceLength, int destLength)
         {
             int replaced = Math.Min(sourceLength, destLength);
-            if (replaced > 0) report.Add(new DiffSpan(DiffStatus.Replace, source, dest, replaced));
-            if (sourceLength > replaced) report.Add(new DiffSpan(DiffStatus.DeleteSource, source + replaced, -1, sourceLength - replaced));
-            if (destLength > replaced) report.Add(new DiffSpan(DiffStatus.AddDestination, -1, dest + replaced, destLength - replaced));
+            if (replaced > 0) report.Add(new DiffSpan(DiffStatus.Replace, replaced));
+            if (sourceLength > replaced) report.Add(new DiffSpan(DiffStatus.DeleteSource, sourceLength - replaced));
+            if (destLength > replaced) report.Add(new DiffSpan(DiffStatus.AddDestination, destLength - replaced));
         }
 
         bool Equal(int i, int j)

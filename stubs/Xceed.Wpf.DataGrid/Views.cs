@@ -11,17 +11,6 @@ namespace Xceed.Wpf.DataGrid.Views
 
     public class Theme
     {
-        private readonly string name;
-
-        internal Theme(string name)
-        {
-            this.name = name;
-        }
-
-        public override string ToString()
-        {
-            return name;
-        }
     }
 }
 
@@ -33,8 +22,7 @@ namespace Xceed.Wpf.DataGrid.Markup
     {
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
         {
-            string name = value as string;
-            return name != null ? new Theme(name) : base.ConvertFrom(context, culture, value);
+            return value is string ? new Theme() : base.ConvertFrom(context, culture, value);
         }
     }
 }

@@ -13,7 +13,6 @@ namespace PatternViewer.View
     {
         PatternViewBase view;
         RowModel currentRow;
-        RowModel highlightRow;
         string tempStatus;
 
         public PatternViewStatus(PatternViewBase view)
@@ -36,10 +35,8 @@ namespace PatternViewer.View
         /// </summary>
         public RowModel HighlightRow
         {
-            get { return highlightRow; }
             set
             {
-                highlightRow = value;
                 IStatusConsumer consumer = Window.GetWindow(view) as IStatusConsumer;
                 if (consumer != null)
                 {

@@ -9,10 +9,6 @@ namespace PatternViewer.Model
     {
         bool shareMarkerbar;
 
-        public FindSet()
-        {
-        }
-
         public bool ShareMarkerbar
         {
             get { return shareMarkerbar; }
