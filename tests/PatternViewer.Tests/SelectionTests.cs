@@ -58,14 +58,15 @@ namespace PatternViewer.Tests
         }
 
         [Fact]
-        public void InvertSelectsTheOtherVisibleRowsAndLeavesHiddenOnesOut()
+        public void InvertSwapsEveryRowHiddenOnesIncluded()
         {
             ds.Hide(c);
-            sh.SelectItems(new[] { a, c }, ds);
+            sh.SelectItems(new[] { a, b1 }, ds);
             sh.InvertSelection(ds);
-            Assert.Equal("b,b1", Selected());
+            Assert.Equal("b,c", Selected());
             Assert.Equal(2, ds.SelectedRowCount);
 
+            sh.ClearSelection(ds);
             sh.SelectAll(ds);
             Assert.Equal("a,b,b1", Selected());
         }

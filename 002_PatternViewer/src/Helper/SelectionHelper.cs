@@ -85,13 +85,14 @@ namespace PatternViewer.Helper
         }
 
         /// <summary>
-        /// Visible rows swap their state; hidden rows end up unselected.
+        /// Every row swaps its state, hidden rows included, so Show can bring back the hidden
+        /// rows that end up selected.
         /// </summary>
         public void InvertSelection(IRowCollection ds)
         {
             foreach (RowModel row in ds.IterateDetails(false))
             {
-                if (row.Visible && !row.Selected)
+                if (!row.Selected)
                 {
                     ds.Select(row);
                 }
