@@ -23,21 +23,16 @@ namespace Xceed.Wpf.DataGrid
         internal PropertyDescriptor PropertyDescriptor { get; private set; }
     }
 
-    public class PropertyDetailDescription
+    public abstract class PropertyDetailDescription
     {
         protected PropertyDetailDescription(PropertyDescriptor relation)
         {
-            Relation = relation;
             ItemProperties = new Collection<DataGridItemProperty>();
         }
 
-        private PropertyDescriptor Relation { get; set; }
         public Collection<DataGridItemProperty> ItemProperties { get; private set; }
 
-        protected internal virtual IEnumerable GetDetailsForParentItem(DataGridCollectionViewBase parentCollectionView, object parentItem)
-        {
-            return Relation.GetValue(parentItem) as IEnumerable;
-        }
+        protected internal abstract IEnumerable GetDetailsForParentItem(DataGridCollectionViewBase parentCollectionView, object parentItem);
     }
 
     public class DataGridCollectionViewBase : CollectionView
@@ -71,7 +66,6 @@ namespace Xceed.Wpf.DataGrid
         public Collection<DataGridItemProperty> ItemProperties { get; private set; }
         public Collection<PropertyDetailDescription> DetailDescriptions { get; private set; }
 
-        public override bool CanSort { get { return true; } }
         public override SortDescriptionCollection SortDescriptions { get { return sortDescriptions; } }
         public override int Count { get { return items.Count; } }
         public override bool IsEmpty { get { return items.Count == 0; } }

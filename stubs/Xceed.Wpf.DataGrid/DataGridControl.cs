@@ -34,8 +34,7 @@ namespace Xceed.Wpf.DataGrid
 
         public object CurrentItem
         {
-            get { return grid.CurrentContext == this ? grid.GlobalCurrentItem : null; }
-            set { grid.SetCurrent(this, value); }
+            set { grid.SetCurrent(value); }
         }
 
         /// <summary>
@@ -110,16 +109,13 @@ namespace Xceed.Wpf.DataGrid
 
         public object CurrentItem
         {
-            get { return rootContext.CurrentItem; }
-            set { rootContext.CurrentItem = value; }
+            set { SetCurrent(value); }
         }
 
         public object GlobalCurrentItem
         {
             get { return globalCurrentItem; }
         }
-
-        internal DataGridContext CurrentContext { get; private set; }
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -162,7 +158,7 @@ namespace Xceed.Wpf.DataGrid
                 ((INotifyCollectionChanged)context.Items).CollectionChanged -= detailsChanged;
             childContexts.Clear();
             expanded.Clear();
-            SetCurrent(rootContext, null);
+            SetCurrent(null);
             InvalidateRows();
         }
 
@@ -174,13 +170,12 @@ namespace Xceed.Wpf.DataGrid
             InvalidateRows();
         }
 
-        internal void SetCurrent(DataGridContext context, object item)
+        internal void SetCurrent(object item)
         {
             if (item == globalCurrentItem) return;
             DataRow row;
             if (globalCurrentItem != null && rows.TryGetValue(globalCurrentItem, out row)) row.IsCurrent = false;
             globalCurrentItem = item;
-            CurrentContext = item == null ? null : context;
             if (item != null)
             {
                 if (rebuildPending) bringCurrentIntoView = true;
@@ -236,6 +231,8 @@ namespace Xceed.Wpf.DataGrid
                 if (child == null) continue;
                 foreach (object detail in child.Items) AddRow(child, detail, detailColumns, DetailIndent);
             }
+            // A current item that left the view (hidden, deleted or collapsed) is current no more.
+            if (globalCurrentItem != null && !rows.ContainsKey(globalCurrentItem)) SetCurrent(null);
             DataRow current;
             if (bringCurrentIntoView && globalCurrentItem != null && rows.TryGetValue(globalCurrentItem, out current))
                 BringIntoViewLater(current);

@@ -47,7 +47,14 @@ namespace Xceed.Wpf.DataGrid
                 {
                     Column chosen = column;
                     MenuItem item = new MenuItem { Header = column.Title, HeaderTemplate = column.TitleTemplate, IsCheckable = true, IsChecked = column.Visible };
-                    item.Click += delegate { chosen.Visible = item.IsChecked; };
+                    item.Click += delegate
+                    {
+                        // As the program's own ShowColumn does, sub-rows follow with the same column.
+                        chosen.Visible = item.IsChecked;
+                        if (grid.DetailConfigurations.Count == 0) return;
+                        foreach (Column detail in grid.DetailConfigurations[0].Columns)
+                            if (detail.FieldName == chosen.FieldName) detail.Visible = item.IsChecked;
+                    };
                     chooser.Items.Add(item);
                 }
                 if (!column.Visible) continue;
@@ -150,13 +157,9 @@ namespace Xceed.Wpf.DataGrid
         private static readonly ControlTemplate CellTemplate = CreateTemplate();
         private TextBox editor;
 
-        public DataCell()
+        internal DataCell(Column column)
         {
             Template = CellTemplate;
-        }
-
-        internal DataCell(Column column) : this()
-        {
             ParentColumn = column;
             Width = column.ActualWidth;
             ShowContent();
