@@ -21,10 +21,10 @@ namespace DifferenceEngine
 
     public enum DiffStatus
     {
-        NoChange,
-        DeleteSource,
-        AddDestination,
-        Replace
+        Unchanged,
+        Deleted,
+        Added,
+        Replaced
     }
 
     /// <summary>
@@ -104,7 +104,7 @@ namespace DifferenceEngine
 
                 int len = 1;
                 while (i + len < n && destOf[i + len] == j + len) len++;
-                report.Add(new DiffSpan(DiffStatus.NoChange, len));
+                report.Add(new DiffSpan(DiffStatus.Unchanged, len));
                 i += len - 1;
                 si = i + 1;
                 di = j + len;
@@ -126,9 +126,9 @@ namespace DifferenceEngine
         void AddChange(int sourceLength, int destLength)
         {
             int replaced = Math.Min(sourceLength, destLength);
-            if (replaced > 0) report.Add(new DiffSpan(DiffStatus.Replace, replaced));
-            if (sourceLength > replaced) report.Add(new DiffSpan(DiffStatus.DeleteSource, sourceLength - replaced));
-            if (destLength > replaced) report.Add(new DiffSpan(DiffStatus.AddDestination, destLength - replaced));
+            if (replaced > 0) report.Add(new DiffSpan(DiffStatus.Replaced, replaced));
+            if (sourceLength > replaced) report.Add(new DiffSpan(DiffStatus.Deleted, sourceLength - replaced));
+            if (destLength > replaced) report.Add(new DiffSpan(DiffStatus.Added, destLength - replaced));
         }
 
         bool Equal(int i, int j)

@@ -78,7 +78,7 @@ namespace PatternViewer.Helper
                     ExceptionHandler.Handle("DiffHelper.Run()", error);
                     return;
                 }
-                new DiffWindow(ds1, ds2, dr1, dr2, p.view1.Properties.PathName, p.view2.Properties.PathName).Show();
+                new DiffWindow(ds1, ds2, dr1, dr2, p.view1.Properties.Title, p.view2.Properties.Title).Show();
             };
             new AsyncHelper(p.view1).RunAsync(start, end);
         }
@@ -115,19 +115,19 @@ namespace PatternViewer.Helper
                 {
                     switch (span.Status)
                     {
-                        case DiffStatus.NoChange:
+                        case DiffStatus.Unchanged:
                             dr1.Add(DiffResult.Status.Unchanged);
                             dr2.Add(DiffResult.Status.Unchanged);
                             break;
-                        case DiffStatus.Replace:
+                        case DiffStatus.Replaced:
                             dr1.Add(DiffResult.Status.Replaced);
                             dr2.Add(DiffResult.Status.Replaced);
                             break;
-                        case DiffStatus.DeleteSource:
+                        case DiffStatus.Deleted:
                             dr1.Add(DiffResult.Status.Removed);
                             dr2.Add(DiffResult.Status.Dummy);
                             break;
-                        case DiffStatus.AddDestination:
+                        case DiffStatus.Added:
                             dr1.Add(DiffResult.Status.Dummy);
                             dr2.Add(DiffResult.Status.Added);
                             break;

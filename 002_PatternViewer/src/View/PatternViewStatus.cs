@@ -7,7 +7,7 @@ namespace PatternViewer.View
 {
     /// <summary>
     /// The status of one view: its current row, the row hovered on a marker bar, and a short
-    /// message.
+    /// message that lasts until another row becomes current.
     /// </summary>
     public class PatternViewStatus : PropertyNotifier
     {
@@ -25,6 +25,11 @@ namespace PatternViewer.View
             get { return currentRow; }
             set
             {
+                // A row that leaves the view makes the current row null; that keeps the message.
+                if (value != null && value != currentRow)
+                {
+                    TempStatus = null;
+                }
                 currentRow = value;
                 NotifyPropertyChanged("CurrentRow");
             }
