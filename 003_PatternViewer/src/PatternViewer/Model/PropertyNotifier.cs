@@ -3,8 +3,8 @@ using System.ComponentModel;
 namespace PatternViewer.Model
 {
     /// <summary>
-    /// Base of the settings objects (expressions, variables, finds, preferences): raises
-    /// PropertyChanged for a named property.
+    /// Base of the objects the views bind to (expressions, variables, finds, preferences, a
+    /// view's status): raises PropertyChanged for a named property.
     /// </summary>
     public class PropertyNotifier : INotifyPropertyChanged
     {
