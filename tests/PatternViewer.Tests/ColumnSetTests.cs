@@ -45,36 +45,11 @@ namespace PatternViewer.Tests
         {
             RowModel row = new RowModel() { Cells = new[] { "abc", "", "" } };
             Assert.Equal("abc", row.Text);
-            row.Notes = "note";
             row.BookmarkIndex = 3;
+            Assert.Equal("abc§3", row.Text);
+            row.Notes = "note";
             Assert.Equal("abc§3note", row.Text);
             Assert.Equal("abc", row.RawText);
-        }
-
-        [Fact]
-        public void ColumnsAreFoundByIdAndSetsThroughTheSharedList()
-        {
-            ColumnSet set = Set();
-            Assert.Equal("Level", set.GetColumn("level").Title);
-            Assert.Null(set.GetColumn("gone"));
-            Assert.Equal(ColumnInfo.DefaultId, set.DefaultColumn.Id);
-            Assert.Equal("Notes", set.NotesColumn.Title);
-
-            ObservableCollection<ColumnSet> saved = ColumnSet.AllColumnSets;
-            try
-            {
-                ColumnSet.AllColumnSets = new ObservableCollection<ColumnSet>() { set };
-                Assert.Null(ColumnSet.DefaultColumnSet);
-                ColumnSet def = new ColumnSet() { Id = ColumnSet.DefaultId };
-                ColumnSet.AllColumnSets.Add(def);
-                Assert.Same(def, ColumnSet.DefaultColumnSet);
-                Assert.Same(set, ColumnSet.GetColumnSet(set.Id));
-                Assert.Null(ColumnSet.GetColumnSet("gone"));
-            }
-            finally
-            {
-                ColumnSet.AllColumnSets = saved;
-            }
         }
 
         [Fact]

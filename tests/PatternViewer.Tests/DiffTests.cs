@@ -3,6 +3,7 @@ using System.Linq;
 using DifferenceEngine;
 using PatternViewer.Helper;
 using PatternViewer.Model;
+using PatternViewer.Tests;
 using Xunit;
 using S = PatternViewer.Helper.DiffResult.Status;
 
@@ -41,5 +42,13 @@ public class DiffTests
         Assert.Equal(new[] { "10", "11", "12", "13", "" }, ds2.Select(r => r.Cells[0]));
         Assert.Equal(new[] { 0, 1, 2, 3, 4 }, ds1.Select(r => r.Index));
         Assert.Equal(2, DiffHelper.GetRows(ds1, null, null, 2, false).Count);
+
+        // With a column the copy holds its data cell; it begins at the start row and leaves
+        // hidden rows out unless asked for them.
+        RowCollection log = FileLoadTests.Parse(new[] { "2024-01-01 A x", "2024-01-02 B y", "2024-01-03 C z" }, FileLoadTests.DateSet());
+        log.Hide(log.GetItemAt(1));
+        ColumnInfo level = log.Columns.Columns[1];
+        Assert.Equal(new[] { "A", "C" }, DiffHelper.GetRows(log, level, null, 9, false).Select(r => r.Cells[1]));
+        Assert.Equal(new[] { "B", "C" }, DiffHelper.GetRows(log, level, log.GetItemAt(1), 9, true).Select(r => r.Cells[1]));
     }
 }

@@ -16,6 +16,9 @@ namespace PatternViewer.Tests
         [Theory]
         [InlineData("a.c", Exp.ExpType.Text, "abc", false)]
         [InlineData("a*c?", Exp.ExpType.WildCard, "abbbcd", true)]
+        [InlineData("a*c", Exp.ExpType.WildCard, "ac", true)]
+        [InlineData("a?c", Exp.ExpType.WildCard, "ac", false)]
+        [InlineData("a?c", Exp.ExpType.WildCard, "abbc", false)]
         [InlineData("a.c", Exp.ExpType.WildCard, "abc", false)]
         [InlineData(@"^\d+$", Exp.ExpType.RegularExpression, "123", true)]
         public void TypeDecidesHowTheTextIsRead(string text, Exp.ExpType type, string input, bool expected)

@@ -58,9 +58,9 @@ namespace PatternViewer.Tests
 
         static readonly string[] Lines =
         {
-            "2024-01-01 INFO started§3first note",
-            "   at Foo()",
-            "2024-01-02 WARN stopped§8late",
+            "2024-01-01 INFO started§ok§6first note",
+            "   at Foo() 2024-01-01 12:00",
+            "2024-01-02 WARN stopped§7late",
         };
 
         [Fact]
@@ -84,15 +84,21 @@ namespace PatternViewer.Tests
                 Assert.Equal(2, ds.Count);
                 Assert.Equal(3, ds.TotalRowCount);
                 RowModel a = ds.Head;
-                Assert.Equal(new[] { "2024-01-01 ", "", "INFO", " ", "started", "first note" }, a.Cells);
-                Assert.Equal(3, a.BookmarkIndex);
+                // The notes start after the last separator.
+                Assert.Equal(new[] { "2024-01-01 ", "", "INFO", " ", "started§ok", "first note" }, a.Cells);
+                Assert.Equal(6, a.BookmarkIndex);
                 Assert.Equal(ExpandState.Expanded, a.ExpandState);
-                // A line that does not fit keeps its whole text in the rest-of-line cell.
-                Assert.Equal(new[] { "", "", "", "", "   at Foo()", "" }, a.SubItems.Head.Cells);
+                // A line that does not fit keeps its whole text in the rest-of-line cell; a date
+                // later in the line does not fit a PreRegEx column, which matches only at the start.
+                Assert.Equal(new[] { "", "", "", "", Lines[1], "" }, a.SubItems.Head.Cells);
                 // A bookmark digit above 6 is no bookmark, but is still taken off the notes.
                 Assert.Equal(0, ds.Tail.BookmarkIndex);
                 Assert.Equal("late", ds.Tail.Notes);
                 Assert.Equal(ExpandState.None, ds.Tail.ExpandState);
+                // With IncludeDelimiter the delimiter ends the data cell instead of taking its own.
+                ColumnSet joined = DateSet();
+                joined.Columns[1].IncludeDelimiter = true;
+                Assert.Equal(new[] { "2024-01-02 ", "", "WARN ", "", "stopped", "late" }, Parse(new[] { Lines[2] }, joined).Head.Cells);
             }
             finally
             {
@@ -125,16 +131,27 @@ namespace PatternViewer.Tests
             RowCollection lines = new ModelHelper(ds).RefreshCells();
             // Every line fits a set with no columns, so the sub row becomes a row of its own.
             Assert.Equal(3, lines.Count);
-            Assert.Equal(new[] { "2024-01-01 INFO started", "first note" }, lines.Head.Cells);
-            Assert.Equal(3, lines.Head.BookmarkIndex);
-            Assert.Equal("   at Foo()", lines.Head.Next.Cells[0]);
+            Assert.Equal(new[] { "2024-01-01 INFO started§ok", "first note" }, lines.Head.Cells);
+            Assert.Equal(6, lines.Head.BookmarkIndex);
+            Assert.Equal(Lines[1], lines.Head.Next.Cells[0]);
 
             lines.Columns = DateSet();
             RowCollection dated = new ModelHelper(lines).RefreshCells();
             Assert.Equal(2, dated.Count);
-            Assert.Equal("   at Foo()", dated.Head.SubItems.Head.Cells[4]);
+            Assert.Equal(Lines[1], dated.Head.SubItems.Head.Cells[4]);
             Assert.Same(dated.Head, dated.Head.SubItems.Head.Parent);
             Assert.Equal("INFO", dated.Head.Cells[2]);
+
+            // A sub row that now fits starts a group, and the one after it, which still does not
+            // fit, goes under it. Each sub row is numbered after its parent.
+            ColumnSet firstDay = DateSet();
+            firstDay.Columns[0].Exp.Text = "2024-01-01 ";
+            RowCollection grouped = Parse(new[] { Lines[0], Lines[2], Lines[1] }, firstDay);
+            grouped.Columns = DateSet();
+            grouped = new ModelHelper(grouped).RefreshCells();
+            ModelHelper.RefreshModel(grouped);
+            Assert.Same(grouped.Tail, Assert.Single(grouped.Tail.SubItems).Parent);
+            Assert.Equal(new[] { "0 0", "1 1", "2 2" }, grouped.IterateDetails(false).Select(r => r.Index + " " + r.DisplayIndex));
 
             // A Fixed column longer than the line leaves the rest of the line empty, not null.
             ColumnSet fixedSet = LineSet();

@@ -1,8 +1,4 @@
 using System;
-using System.Collections.ObjectModel;
-using System.IO;
-using System.Linq;
-using System.Xml.Serialization;
 using PatternViewer.Model;
 using Xunit;
 
@@ -65,33 +61,6 @@ namespace PatternViewer.Tests
             Assert.Equal(RowModel.DefaultBackground, ((IMarkable)set).Background);
 
             Assert.ThrowsAny<Exception>(() => inSet.MarkerBar = new Bar());
-            inSet.MarkerBar = null;
-        }
-
-        [Fact]
-        public void FindsAndSetsReadBackFromXml()
-        {
-            FindSet set = new FindSet() { Name = "set", Selected = true, ShareMarkerbar = true };
-            NewFind(set, "a", true);
-            NewFind(set, "b", false).Exp.Type = Exp.ExpType.WildCard;
-            Find alone = NewFind(null, "c", true);
-            alone.SearchInAllColumns = false;
-            alone.ColumnId = "level";
-            ObservableCollection<FindBase> finds = new ObservableCollection<FindBase>() { alone, set };
-
-            XmlSerializer xs = new XmlSerializer(typeof(ObservableCollection<FindBase>), new Type[] { typeof(Find), typeof(FindSet) });
-            StringWriter w = new StringWriter();
-            xs.Serialize(w, finds);
-            ObservableCollection<FindBase> read = (ObservableCollection<FindBase>)xs.Deserialize(new StringReader(w.ToString()));
-
-            Find f = Assert.IsType<Find>(read[0]);
-            Assert.Equal(new object[] { "c", alone.Id, true, false, "level", "#FF505050" }, new object[] { f.Name, f.Id, f.Selected, f.SearchInAllColumns, f.ColumnId, f.Background });
-            Assert.Same(f, Assert.Single(f.Finds));
-            FindSet s = Assert.IsType<FindSet>(read[1]);
-            Assert.True(s.ShareMarkerbar);
-            Assert.Equal(new[] { "a", "b" }, s.Finds.Select(x => x.Name));
-            Assert.Equal(Exp.ExpType.WildCard, s.Finds[1].Exp.Type);
-            Assert.Equal(new[] { "a" }, s.GetSelectedFindList().Select(x => x.Exp.Text));
         }
     }
 }

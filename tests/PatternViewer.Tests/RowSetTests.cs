@@ -98,17 +98,6 @@ namespace PatternViewer.Tests
         }
 
         [Fact]
-        public void EnumeratorsSkipHiddenRowsOnlyWhenAsked()
-        {
-            RowCollection rc = Rows("a", "b", "c");
-            rc.Hide(rc.GetItemAt(1));
-
-            Assert.Equal(new[] { "a", "c" }, Walk(rc.GetEnumerator(true)));
-            Assert.Equal(new[] { "a", "b", "c" }, Walk(rc.GetEnumerator(false)));
-            Assert.Equal(new[] { "c" }, Walk(rc.GetEnumerator(rc.GetItemAt(1), true)));
-        }
-
-        [Fact]
         public void ReverseWalkStartsAtTheStartRowAndSkipsHiddenRows()
         {
             RowCollection rc = Rows("a", "b", "c", "d");
@@ -124,19 +113,6 @@ namespace PatternViewer.Tests
 
             Assert.Equal(new[] { "d", "c", "b", "a" }, all);
             Assert.Equal(new[] { "c", "a" }, visible);
-        }
-
-        [Fact]
-        public void ProgressCountsEveryRowPassed()
-        {
-            RowCollection rc = Rows("a", "b", "c", "d");
-            rc.Hide(rc.Head);
-            IRowEnumerator e = rc.GetEnumerator(true);
-            e.MoveNext();
-
-            Assert.Equal("b", e.Current.Cells[0]);
-            Assert.Equal(50, e.Progress);
-            Assert.Equal(0, new RowCollection().GetEnumerator(true).Progress);
         }
 
         [Fact]

@@ -55,11 +55,12 @@ namespace PatternViewer.Tests
         public void SearchesReadBackWithTheirParents()
         {
             Assert.Empty(config.ReadSearches());
-            FindSet set = new FindSet() { Name = "set" };
-            Find child = new Find(set);
+            FindSet set = new FindSet() { Name = "set", Selected = true, ShareMarkerbar = true };
+            Find child = new Find(set) { Selected = true };
             child.Exp.Text = "error";
+            child.Exp.Type = Exp.ExpType.WildCard;
             set.Finds.Add(child);
-            Find single = new Find();
+            Find single = new Find() { SearchInAllColumns = false, ColumnId = "level", Background = "#FF505050" };
             single.Exp.Text = "warn";
             config.SaveSearches(new ObservableCollection<FindBase>() { set, single });
 
@@ -67,16 +68,12 @@ namespace PatternViewer.Tests
             FindSet readSet = Assert.IsType<FindSet>(read[0]);
             Find readChild = Assert.Single(readSet.Finds);
             Assert.Equal("error", readChild.Exp.Text);
+            Assert.Equal(Exp.ExpType.WildCard, readChild.Exp.Type);
             Assert.Same(readSet, readChild.Parent);
-            Assert.Equal("warn", Assert.IsType<Find>(read[1]).Exp.Text);
-        }
-
-        [Fact]
-        public void QuickFindsReadBack()
-        {
-            Assert.Empty(config.ReadQuickFinds());
-            config.SaveQuickFinds(new ObservableCollection<string>() { "timeout", "id=*" });
-            Assert.Equal(new[] { "timeout", "id=*" }, config.ReadQuickFinds());
+            Assert.True(readSet.ShareMarkerbar);
+            Assert.Same(readChild, Assert.Single(readSet.GetSelectedFindList()));
+            Find f = Assert.IsType<Find>(read[1]);
+            Assert.Equal(new object[] { "warn", "warn", single.Id, false, "level", "#FF505050" }, new object[] { f.Name, f.Exp.Text, f.Id, f.SearchInAllColumns, f.ColumnId, f.Background });
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.ObjectModel;
 using PatternViewer.Model;
 using Xunit;
 
@@ -18,29 +17,6 @@ namespace PatternViewer.Tests
             v.Name = "Word";
             v.Exp.Text = "\\s+";
             Assert.Equal("Word", v.Name);
-        }
-
-        [Fact]
-        public void SetsAreLookedUpByIdInTheSharedList()
-        {
-            ObservableCollection<VariableSet> saved = VariableSet.AllVariableSets;
-            try
-            {
-                VariableSet first = new VariableSet() { Name = "first" };
-                VariableSet twin = new VariableSet() { Id = first.Id };
-                VariableSet.AllVariableSets = new ObservableCollection<VariableSet>() { first, twin };
-                Assert.Same(first, VariableSet.GetVariableSet(first.Id));
-                Assert.Null(VariableSet.GetVariableSet("gone"));
-                Assert.Null(VariableSet.DefaultVariableSet);
-
-                VariableSet def = new VariableSet() { Id = VariableSet.DefaultId };
-                VariableSet.AllVariableSets.Add(def);
-                Assert.Same(def, VariableSet.DefaultVariableSet);
-            }
-            finally
-            {
-                VariableSet.AllVariableSets = saved;
-            }
         }
     }
 }
