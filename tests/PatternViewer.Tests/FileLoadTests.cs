@@ -86,6 +86,7 @@ namespace PatternViewer.Tests
                 RowModel a = ds.Head;
                 // The notes start after the last separator.
                 Assert.Equal(new[] { "2024-01-01 ", "", "INFO", " ", "started§ok", "first note" }, a.Cells);
+                Assert.Equal("started§ok", a.DefaultCell);
                 Assert.Equal(6, a.BookmarkIndex);
                 Assert.Equal(ExpandState.Expanded, a.ExpandState);
                 // A line that does not fit keeps its whole text in the rest-of-line cell; a date

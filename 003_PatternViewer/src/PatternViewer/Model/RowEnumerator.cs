@@ -44,9 +44,9 @@ namespace PatternViewer.Model
         }
 
         public void Reset() {
-            // Setting Current to the head means the next MoveNext steps to head.Next, skipping the
-            // head; a fresh enumerator instead starts with a null Current.
-            _current = _head;
+            // As on a fresh enumerator, Current is null, so the next MoveNext yields the head.
+            _current = null;
+            progress = 0;
         }
         public bool MoveNext() {
             itemRemoved = false;
@@ -64,8 +64,8 @@ namespace PatternViewer.Model
         public int Progress {
             get {
                 // Multiplies before dividing to keep precision; with 50 of 200 rows passed this
-                // gives 25. An empty set divides by zero and the double cast yields NaN or
-                // infinity before the int conversion.
+                // gives 25. An empty set gives 0, as the empty enumerator does.
+                if (totalCount == 0) return 0;
                 return (int)(((double)(progress * 100))/(double)totalCount);
             }
         }
@@ -85,10 +85,10 @@ namespace PatternViewer.Model
                 throw new Exception("Unable to remove current item:" + _current);
             }
 
-            // Removing the head resets to the set's new head with a null cursor, so MoveNext
-            // returns that new head first.
+            // Removing the start row moves the start to the row that followed it, with a null
+            // cursor, so MoveNext returns that row first.
             if (_current == _head) {
-                _head = _set.Head;
+                _head = prevItem == null ? _set.Head : prevItem.Next;
                 _current = null;
             } else {
                 _current = prevItem;

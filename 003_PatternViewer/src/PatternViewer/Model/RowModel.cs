@@ -118,12 +118,11 @@ namespace PatternViewer.Model
         }
         public string DefaultCell {
             get {
-                // The index is Length*2-2, which is past the end for any array of two or more
-                // cells; with a single cell it is index 0.
-                return cells[cells.Length * 2 -2];
+                // The default (rest of line) cell comes just before the notes cell.
+                return cells[cells.Length - 2];
             }
             set {
-                cells[cells.Length * 2-2] = value;
+                cells[cells.Length - 2] = value;
             }
         }
         public RowModel Parent {          
