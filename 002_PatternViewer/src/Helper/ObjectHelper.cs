@@ -245,13 +245,10 @@ namespace PatternViewer.Helper
                     return null;
                 }
 
-                FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
-
-                object obj = serializer.Deserialize(fs);
-
-                fs.Close();
-
-                return obj;
+                using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+                {
+                    return serializer.Deserialize(fs);
+                }
             }
             catch (Exception ex)
             {
@@ -289,9 +286,10 @@ namespace PatternViewer.Helper
                 
                 // FileMode.Create truncates any existing file. A serialization error after this
                 // point can leave the file partly written.
-                FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write);
-                serializer.Serialize(fs, obj);
-                fs.Close();
+                using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write))
+                {
+                    serializer.Serialize(fs, obj);
+                }
             }
             catch (Exception ex)
             {

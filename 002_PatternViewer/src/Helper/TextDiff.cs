@@ -160,8 +160,8 @@ namespace PatternViewer.Helper
         IRowCollection src;
         IRowCollection dest;
         VariableSet vars;
-        int worstCount;
-        int comparisons;
+        long worstCount;
+        long comparisons;
         int[] hashSrc;
         int[] hashDest;
 
@@ -195,7 +195,7 @@ namespace PatternViewer.Helper
             this.vars = set;
             // Used as the progress denominator, assuming the engine does at most this many
             // comparisons. An empty side makes it zero.
-            worstCount = src.Count * dest.Count;
+            worstCount = (long)src.Count * dest.Count;
             hashSrc = GetHash(src, set);
             hashDest = GetHash(dest, set);
         }

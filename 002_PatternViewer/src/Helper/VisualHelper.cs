@@ -36,6 +36,8 @@ namespace PatternViewer.Helper
             }
 
             // If the container is still not generated, nothing is selected and no retry happens.
+            if (itemsControl == null)
+                return;
             TreeViewItem tvItem = itemsControl.ItemContainerGenerator.ContainerFromItem(item) as TreeViewItem;
             if (tvItem != null)
             {
@@ -102,7 +104,7 @@ namespace PatternViewer.Helper
                     }
                 }
 
-                FrameworkElement obj = FindChild(child, t);
+                FrameworkElement obj = FindChild(VisualTreeHelper.GetChild(parent, i), t);
 
                 if (obj != null)
                 {
@@ -127,7 +129,7 @@ namespace PatternViewer.Helper
                     return child;
                 }
 
-                FrameworkElement obj = FindChild(child, t, name);
+                FrameworkElement obj = FindChild(VisualTreeHelper.GetChild(parent, i), t, name);
 
                 if (obj != null)
                 {

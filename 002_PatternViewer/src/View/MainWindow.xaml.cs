@@ -127,7 +127,8 @@ namespace PatternViewer.View
         }
 
         /// <summary>
-        /// Return null if the menu is one level below else returns the submenu
+        /// Returns the sub-item under the mouse, or null when the click is on the menu itself. The
+        /// position is (0, 0) for a sub-item whose submenu is not shown.
         /// </summary>
         /// <param name="senderMenuItem"></param>
         /// <param name="args"></param>
@@ -137,7 +138,7 @@ namespace PatternViewer.View
             foreach (Odyssey.Controls.RibbonMenuItem mi in senderMenuItem.Items)
             {
                 var p = args.GetPosition(mi);
-                if (p.X != 0 || p.Y != 0) return mi;
+                if ((p.X != 0 || p.Y != 0) && VisualTreeHelper.HitTest(mi, p) != null) return mi;
             }
             return null;
         }
@@ -1355,7 +1356,7 @@ namespace PatternViewer.View
 
         private void OnHasHiddenRows(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = SelectedView != null && SelectedView.DataSource.HiddenRowCount > 0;
+            e.CanExecute = SelectedView != null && SelectedView.DataSource != null && SelectedView.DataSource.HiddenRowCount > 0;
         }
 
         private void OnHasBookmarks(object sender, CanExecuteRoutedEventArgs e)
@@ -1625,18 +1626,18 @@ namespace PatternViewer.View
             try
             {
                 Busy = true;
-                FileStream fs = new FileStream(path, FileMode.Create);
-                StreamWriter sw = new StreamWriter(fs);
-                foreach (RowModel rm in SelectedView.DataSource)
+                using (FileStream fs = new FileStream(path, FileMode.Create))
+                using (StreamWriter sw = new StreamWriter(fs))
                 {
-                    sw.WriteLine(rm.Text);
-                    foreach (RowModel rm2 in rm.SubItems)
+                    foreach (RowModel rm in SelectedView.DataSource)
                     {
-                        sw.WriteLine(rm2.Text);
+                        sw.WriteLine(rm.Text);
+                        foreach (RowModel rm2 in rm.SubItems)
+                        {
+                            sw.WriteLine(rm2.Text);
+                        }
                     }
                 }
-                sw.Close();
-                fs.Close();
                 SelectedView.Properties.PathName = path;
                 SelectedView.Properties.Title = path;
                 SelectedTab.Header = path;

@@ -118,7 +118,7 @@ namespace PatternViewer.View
             // avoid repeated clears.
             if (MarkerHover != null && onMarker)
                 MarkerHover(null, false);
-
+            onMarker = false;
         }
         /// <summary>
         /// Detaches the mouse handlers added in Init; the owner must call this when discarding the
@@ -211,6 +211,8 @@ namespace PatternViewer.View
         }
         public void DrawSelection()
         {
+            // The old selection line is cleared first, so none stays when no line is drawn below.
+            MainCanvas.SelectedRowVisual.RenderOpen().Close();
 
             RowModel index = markable.View.GlobalCurrentItem;
             if (index == null)

@@ -79,6 +79,8 @@ namespace PatternViewer.View
         {
             RibbonMenuItem cmd = (RibbonMenuItem)sender;
             RowModel mergedRow = GlobalCurrentItem;
+            if (mergedRow == null)
+                return;
             if (!mergedRow.HasBookmark)
                 bookMarks.Matches.Add(mergedRow);
             // Tag must hold an integer string, otherwise int.Parse throws.
@@ -362,7 +364,7 @@ namespace PatternViewer.View
             
             // Capture the last row before appending. Matching then starts at its successor, so
             // only the new rows are searched again. When the view was empty, matching starts from
-            // the Tail taken after the append.
+            // the Head taken after the append.
             RowModel tail = DataSource.Tail;
             AddRows(rows, DataSource);
             rows.Clear();
@@ -372,7 +374,7 @@ namespace PatternViewer.View
 
             FindHelper fhl = new FindHelper();
             //only match new rows
-            fhl.Match(this, tail == null ? DataSource.Tail : tail.Next);
+            fhl.Match(this, tail == null ? DataSource.Head : tail.Next);
 
             Action ad = new Action(() =>
             {

@@ -109,7 +109,7 @@ namespace PatternViewer.View {
         }
 
         public bool CanVScrollDown {
-            get { return ScrollViewer.ExtentHeight != ScrollViewer.VerticalOffset; }
+            get { return ScrollViewer.VerticalOffset < ScrollViewer.ScrollableHeight; }
         }
 
         public int VerticalScrollOffset {

@@ -61,7 +61,8 @@ namespace PatternViewer.View
                 btRemoveVariableSet.IsEnabled = tvVariables.SelectedItem != null;
                 btUpVariableSet.IsEnabled = variableSet != null && tvVariables.SelectedItem != null;
                 btCopy.IsEnabled = variableSet != null || variable != null;
-                btPaste.IsEnabled = copiedObject != null;
+                // A variable is pasted into the selected group, so it needs a selection.
+                btPaste.IsEnabled = copiedObject is VariableSet || (copiedObject != null && tvVariables.SelectedItem != null);
                 cbWildCard.IsEnabled = variable != null;
                 if (variable != null)
                 {
@@ -226,9 +227,9 @@ namespace PatternViewer.View
             }
            
 
-            // After this, the window and AllVariableSets share one instance. Later edits here,
-            // before another Apply, change the shared list directly.
-            VariableSet.AllVariableSets = variableSets;
+            // A copy is stored, so later edits here reach AllVariableSets only through another
+            // Apply.
+            VariableSet.AllVariableSets = ObjectHelper.Clone(variableSets);
             ConfigHelper.Default.SaveVariables();
             return true;
         }

@@ -480,10 +480,13 @@ namespace PatternViewer.View
             if (copiedObject is FindSet)
             {
                 FindSet set = ObjectHelper.Clone((FindSet)copiedObject);
-                // The clone shares its finds' match lists with the original (see btLoad_Click).
+                // The clone shares its finds' match lists and ids with the original (see
+                // btLoad_Click).
+                set.Id = Guid.NewGuid().ToString();
                 foreach (Find f in set.Finds)
                 {
                     f.ResetMatches();
+                    f.Id = Guid.NewGuid().ToString();
                 }
                 finds.Add(set);
                 new VisualHelper().SetSelectedItem(null, set, (TreeViewItem)tvFinds.Items[0]);
@@ -491,6 +494,7 @@ namespace PatternViewer.View
             else
             {
                 Find find = ObjectHelper.Clone((Find)copiedObject);
+                find.Id = Guid.NewGuid().ToString();
                 FindSet set = null;
                 if (tvFinds.SelectedItem is FindSet)
                 {
