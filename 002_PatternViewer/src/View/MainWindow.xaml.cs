@@ -5,7 +5,6 @@ namespace PatternViewer.View
 {
     using System;
     using System.Collections.ObjectModel;
-    using System.Diagnostics;
     using System.Windows.Input;
     using System.Windows.Controls;
     using System.Windows.Media;
@@ -133,7 +132,7 @@ namespace PatternViewer.View
         /// <param name="senderMenuItem"></param>
         /// <param name="args"></param>
         /// <returns></returns>
-        Odyssey.Controls.RibbonMenuItem IsSubMenuClick(Odyssey.Controls.RibbonMenuItem senderMenuItem, MouseEventArgs args)
+        Odyssey.Controls.RibbonMenuItem GetClickedSubMenuItem(Odyssey.Controls.RibbonMenuItem senderMenuItem, MouseEventArgs args)
         {
             foreach (Odyssey.Controls.RibbonMenuItem mi in senderMenuItem.Items)
             {
@@ -168,17 +167,15 @@ namespace PatternViewer.View
                 return;
             }
 
-            var p = IsSubMenuClick(senderMenuItem, args);
-            if (p != null)
+            var subItem = GetClickedSubMenuItem(senderMenuItem, args);
+            if (subItem != null)
             {
-                FindBase bb = (FindBase)p.DataContext;
-                SelectedView.Properties.SelectedFind = bb;
+                SelectedView.Properties.SelectedFind = (FindBase)subItem.DataContext;
                 btFinds.IsDropDownPressed = false;
                 return;
             }
 
-            FindBase f = (FindBase)senderMenuItem.DataContext;
-            SelectedView.Properties.SelectedFind = f;
+            SelectedView.Properties.SelectedFind = (FindBase)senderMenuItem.DataContext;
             btFinds.IsDropDownPressed = false;
         }
 
@@ -243,7 +240,6 @@ namespace PatternViewer.View
         {
             PrepareFindMenu();
 
-            var pv = SelectedView;
             btFinds.IsEnabled = btFinds.Items.Count > 0;
         }
 
@@ -299,8 +295,7 @@ namespace PatternViewer.View
             TabItem ti = (TabItem)tc.SelectedItem;
             if (ti != null)
             {
-                PatternView pv = (PatternView)ti.Content;
-                return pv;
+                return (PatternView)ti.Content;
             }
             else return null;
         }
@@ -353,7 +348,6 @@ namespace PatternViewer.View
         {
             get
             {
-                var tabs = Tabs;
                 IList<PatternView> list = new List<PatternView>();
                 foreach (var ti in Tabs)
                 {
@@ -369,7 +363,7 @@ namespace PatternViewer.View
         /// <summary>
         /// Can be set multiple times.
         /// </summary>
-        public bool Busy { get { return _busy == 0 ? false : true; } set { SetBusy(value); } }
+        public bool Busy { get { return _busy != 0; } set { SetBusy(value); } }
 
         public static MainWindow Default { get { return inst; } }
 
@@ -775,7 +769,7 @@ namespace PatternViewer.View
                 {
                     if (tc == tabControlMain)
                     {
-                        bool doStar = false;
+                        bool moved = false;
                         // Tabs are always taken from index 0, because removing a tab shifts the
                         // remaining ones down.
                         while (tabControlMain2.Items.Count != 0) 
@@ -783,9 +777,9 @@ namespace PatternViewer.View
                             var tab = tabControlMain2.Items[0];
                             tabControlMain2.Items.Remove(tab);
                             tabControlMain.Items.Add(tab);
-                            doStar = true;
+                            moved = true;
                         }
-                        if (doStar)
+                        if (moved)
                         {
                             FocusTab((TabItem)tabControlMain.Items[0]);
                         }
@@ -1038,7 +1032,6 @@ namespace PatternViewer.View
                 // Only the views shown in the two tab groups take part. Scroll events from
                 // background tabs are ignored.
                 if (pv != SelectedView1 && pv != SelectedView2) return;
-                PatternViewBase other = pv != SelectedView1 ? (PatternViewBase)SelectedView1 : SelectedView2;
                 bool shiftPress = Util.IsKeyDown(Key.LeftShift) || Util.IsKeyDown(Key.RightShift);
                 // Holding Shift while scrolling moves one view on its own. The baselines are
                 // re-taken from both views, so later locked scrolling keeps the new relative
@@ -1179,9 +1172,6 @@ namespace PatternViewer.View
                        MessageBoxImage.Exclamation);
                     return;
                 }
-                var path = file.PathName;
-                string title = path;
-                var tab = GetTab(title);
 
                 foreach (TabItem ti in Tabs)
                 {
@@ -1195,7 +1185,7 @@ namespace PatternViewer.View
                 }
 
                 // The full path is used as both the tab title and the header.
-                file.Title = title; // path
+                file.Title = file.PathName;
                 var nv = NewTab(file);
                 nv.Load();
 
@@ -1535,9 +1525,8 @@ namespace PatternViewer.View
         /// </summary>
         private void OnEditFind(object sender, ExecutedRoutedEventArgs e)
         {
-            var v = Keyboard.FocusedElement;
             string highlightedText = null;
-            if (v == txtCurrentRowStatus && !string.IsNullOrEmpty(txtCurrentRowStatus.Selection.Text))
+            if (Keyboard.FocusedElement == txtCurrentRowStatus && !string.IsNullOrEmpty(txtCurrentRowStatus.Selection.Text))
             {
                 highlightedText = txtCurrentRowStatus.Selection.Text;
             }
@@ -1985,8 +1974,7 @@ namespace PatternViewer.View
         int GetBookmarkIndex(object sender)
         {
             Odyssey.Controls.RibbonMenuItem mi = sender as Odyssey.Controls.RibbonMenuItem;
-            int index = Int32.Parse((string)mi.Tag);
-            return index;
+            return Int32.Parse((string)mi.Tag);
         }
 
         /// <summary>
@@ -2119,10 +2107,10 @@ namespace PatternViewer.View
         /// </summary>
         private void cbSkins_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var os = (PatternViewerSkin)cbSkins.SelectedItem;
-            if (os != null && Odyssey.Controls.Classes.SkinManager.SkinId != os.Id)
+            var selectedSkin = (PatternViewerSkin)cbSkins.SelectedItem;
+            if (selectedSkin != null && Odyssey.Controls.Classes.SkinManager.SkinId != selectedSkin.Id)
             {
-                Log.Info("Skin changed:" + os.Id);
+                Log.Info("Skin changed:" + selectedSkin.Id);
                 ConfigHelper.Default.SavePreferences(preferences);
             }
         }
@@ -2140,7 +2128,8 @@ namespace PatternViewer.View
         private void OnAbout(object sender, ExecutedRoutedEventArgs e)
         {
             Log.Info("About");
-            new About() { }.ShowDialog();
+            new About().ShowDialog();
+
         }
 
         private void OnClearNotes(object sender, ExecutedRoutedEventArgs e)
