@@ -212,11 +212,11 @@ namespace PatternViewer.Model
 				}
 			}
 		}
-		public ColumnInfo GetColumn(ColumnSet col)
+		public ColumnInfo GetColumn(ColumnSet columnSet)
 		{
 			if(columnId == null)
 				return null;
-			return col.GetColumn(columnId);
+			return columnSet.GetColumn(columnId);
 		}
 
 		public override string ImageSrc

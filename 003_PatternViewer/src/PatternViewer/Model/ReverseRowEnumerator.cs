@@ -8,7 +8,7 @@ namespace PatternViewer.Model
     {
         public ReverseRowEnumerator(IRowSet set, RowModel start, bool skip) {
             _set = set;
-            _head = start;
+            _start = start;
             skipInvisibleRows = skip;
         }
         public RowModel Current {
@@ -22,7 +22,7 @@ namespace PatternViewer.Model
         /// row is included.
         /// </summary>
         public bool MoveNext() {
-            _current = _current == null ? _head : _current.Previous;
+            _current = _current == null ? _start : _current.Previous;
     
             // Counts every row passed over, hidden or not, so progress reflects list position
             // rather than rows returned.
@@ -36,7 +36,7 @@ namespace PatternViewer.Model
             return _current != null;
         }
 
-        private RowModel _head;
+        private RowModel _start;
         private IRowSet _set;
         private RowModel _current;
 

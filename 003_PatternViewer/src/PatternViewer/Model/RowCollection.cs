@@ -119,17 +119,17 @@ namespace PatternViewer.Model
         /// </summary>
         public void Refresh()
         {
-            int totalCount = 0;
+            int rowCount = 0;
             int hiddenCount = 0;
             foreach (RowModel current in IterateDetails(false))
             {
-                totalCount++;
+                rowCount++;
                 if (!current.Visible)
                 {
                     hiddenCount++;
                 }
             }
-            TotalRowCount = totalCount;
+            TotalRowCount = rowCount;
             HiddenRowCount = hiddenCount;
             // Sent every time, because Select and Unselect raise nothing themselves.
             NotifyPropertyChanged("SelectedRowCount");

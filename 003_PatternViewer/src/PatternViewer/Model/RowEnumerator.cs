@@ -14,7 +14,7 @@ namespace PatternViewer.Model
 
         protected BaseRowEnumerator(IRowSet set, RowModel start, bool skip) {
             _set = set;
-            _head= start;
+            _start= start;
             // Count is captured once, so rows added or removed later do not change the Progress
             // denominator.
             totalCount = set.Count;
@@ -32,7 +32,7 @@ namespace PatternViewer.Model
         }
 
         public void Dispose() {
-            _head = null;
+            _start = null;
             _current = null;
             _set = null;
         }
@@ -50,7 +50,7 @@ namespace PatternViewer.Model
         }
         public bool MoveNext() {
             itemRemoved = false;
-            _current = _current == null ? _head : _current.Next;
+            _current = _current == null ? _start : _current.Next;
             progress ++;
             if (skipInvisibleRows) {
                 while(_current != null && !_current.Visible) {
@@ -87,8 +87,8 @@ namespace PatternViewer.Model
 
             // Removing the start row moves the start to the row that followed it, with a null
             // cursor, so MoveNext returns that row first.
-            if (_current == _head) {
-                _head = prevItem == null ? _set.Head : prevItem.Next;
+            if (_current == _start) {
+                _start = prevItem == null ? _set.Head : prevItem.Next;
                 _current = null;
             } else {
                 _current = prevItem;
@@ -96,7 +96,7 @@ namespace PatternViewer.Model
             itemRemoved = true;
         }
 
-        RowModel _head;
+        RowModel _start;
         IRowSet _set;
         protected RowModel _current;
 

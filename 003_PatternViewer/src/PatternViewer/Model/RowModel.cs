@@ -14,9 +14,8 @@ namespace PatternViewer.Model
         public static string DefaultForeground = "#FF000000";
         public static string DefaultBackground = "#FFFFFFFF";
         /// <summary>
-        /// Flag bits in the byte buffer. Values 1 to 4 (the low three bits) hold the bookmark
-        /// number, so these flags start at 8. The same buffer also holds the bookmark index
-        /// described below.
+        /// Flag bits in the flags byte. Its low three bits hold the bookmark number, so these
+        /// flags start at 8.
         /// </summary>
         static readonly uint BOOKMARK_CONTEXT_MENU = 128;
         static readonly uint FONT_WEIGHT= 64;
@@ -31,7 +30,7 @@ namespace PatternViewer.Model
         protected RowModel parentItem;
         int displayIndex;
         ExpandState expandState;
-        byte buffer;
+        byte flags;
 
         #region Public
         public RowModel Next {
@@ -137,69 +136,68 @@ namespace PatternViewer.Model
         /// Sets or clears the mask bits in the low byte; masks over 255 are truncated by the byte
         /// cast.
         /// </summary>
-        void SetBuffer(uint index, bool value) {
+        void SetFlag(uint mask, bool value) {
             if (value) {
-                buffer |= (byte)index;
+                flags |= (byte)mask;
             } else {
-                buffer &= (byte)~index;
+                flags &= (byte)~mask;
             }
         }
-        bool GetBuffer(uint index) {
-            return (buffer & index) != 0;
+        bool GetFlag(uint mask) {
+            return (flags & mask) != 0;
         }
         void SetBookmark(int value) {
             // Keeps bits 3 to 7 and ORs in the bookmark, so value must be 0 to 7. Larger values
             // spill into the flag bits.
-            int temp = (buffer & (0xF8)) | value;
-            buffer = (byte)temp;
+            flags = (byte)((flags & 0xF8) | value);
         }
         int GetBookmark() {
             // Bookmark number occupies the low three bits, giving 0 to 7, with 0 meaning none.
-            return (buffer & 0x7);
+            return (flags & 0x7);
         }
-        System.Windows.FontStyle GetFontStyle(uint index) { 
-            if (GetBuffer(index)) {
+        System.Windows.FontStyle GetFontStyle(uint mask) { 
+            if (GetFlag(mask)) {
                 return System.Windows.FontStyles.Italic;     
             } else {                           
                 return System.Windows.FontStyles.Normal;
             }                
         }
         
-        void SetFontStyle(uint index, System.Windows.FontStyle value) {
-            SetBuffer(index, value == System.Windows.FontStyles.Italic);           
+        void SetFontStyle(uint mask, System.Windows.FontStyle value) {
+            SetFlag(mask, value == System.Windows.FontStyles.Italic);           
         }
-        System.Windows.FontWeight GetFontWeight(uint index ) { 
+        System.Windows.FontWeight GetFontWeight(uint mask ) { 
            
-            if (GetBuffer(index)) {
+            if (GetFlag(mask)) {
                 return System.Windows.FontWeights.Bold;
             } else {
                 return System.Windows.FontWeights.Normal;
             }
         }
-        void SetFontWeight(uint index, System.Windows.FontWeight value ) {
-            SetBuffer(index, value == System.Windows.FontWeights.Bold);
+        void SetFontWeight(uint mask, System.Windows.FontWeight value ) {
+            SetFlag(mask, value == System.Windows.FontWeights.Bold);
         }
         public bool Selected {
             get {
-                return GetBuffer(SELECTED );
+                return GetFlag(SELECTED );
             }
             internal set {
-                if(value == GetBuffer(SELECTED)){
+                if(value == GetFlag(SELECTED)){
                     return;
                 }
-                SetBuffer(SELECTED, value);
+                SetFlag(SELECTED, value);
                 NotifyPropertyChanged("Selected");
             }
         }   
         public bool HasBookmarkContextMenu {
             get {
-                return GetBuffer(BOOKMARK_CONTEXT_MENU);
+                return GetFlag(BOOKMARK_CONTEXT_MENU);
             }
             set {
-                if (value == GetBuffer(BOOKMARK_CONTEXT_MENU)) {
+                if (value == GetFlag(BOOKMARK_CONTEXT_MENU)) {
                     return;
                 }
-                SetBuffer(BOOKMARK_CONTEXT_MENU, value);
+                SetFlag(BOOKMARK_CONTEXT_MENU, value);
                 NotifyPropertyChanged("HasBookmarkContextMenu");
             }
         }
@@ -265,24 +263,24 @@ namespace PatternViewer.Model
         /// </summary>
         public bool Visible {
             get {
-                return GetBuffer(VISIBLE);
+                return GetFlag(VISIBLE);
             }
             internal set {
-                if (GetBuffer(VISIBLE) == value) {
+                if (GetFlag(VISIBLE) == value) {
                     return;
                 }
-                SetBuffer(VISIBLE, value);
+                SetFlag(VISIBLE, value);
             }
         }
         public bool HasDetails {
             get {
-                return GetBuffer(DETAILS);
+                return GetFlag(DETAILS);
             }
             set {
-                if (GetBuffer(DETAILS) == value) {
+                if (GetFlag(DETAILS) == value) {
                     return;
                 }
-                SetBuffer(DETAILS, value);
+                SetFlag(DETAILS, value);
             }
         }
         #endregion Public
