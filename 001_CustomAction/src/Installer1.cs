@@ -38,7 +38,7 @@ namespace CustomAction
 				// The "targ" parameter must be passed in; if it is missing, Path.Combine throws
 				// and the catch below reports it.
 				string targetDir = Context.Parameters["targ"];
-				string fName = System.IO.Path.Combine(targetDir, "SetupClasses.dll"); ;
+				string fName = System.IO.Path.Combine(targetDir, "SetupClasses.dll");
 				// Append mode creates the file if absent and adds to it on every install.
 				using (StreamWriter w = new StreamWriter(fName, true))
 				{

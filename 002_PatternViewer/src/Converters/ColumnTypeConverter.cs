@@ -16,8 +16,7 @@ namespace PatternViewer.Converters
                 return DependencyProperty.UnsetValue;
             }
 
-            ColumnInfo.ColumnType colType = (ColumnInfo.ColumnType)value;
-            switch (colType)
+            switch ((ColumnInfo.ColumnType)value)
             {
                 case ColumnInfo.ColumnType.Fixed:
                     return 0;

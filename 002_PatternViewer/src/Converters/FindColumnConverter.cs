@@ -18,14 +18,14 @@ namespace PatternViewer.Converters
                 throw (new Exception("ColSet is null"));
             }
 
-            string name = (string)value;
+            string id = (string)value;
 
-            return colSet.GetColumn(name);
+            return colSet.GetColumn(id);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // The reverse direction yields the column's Id, not the name that Convert looked up.
+            // The reverse direction yields the column's Id, the key that Convert looked up.
             ColumnInfo ci = (ColumnInfo)value;
 
             return ci.Id;

@@ -11,16 +11,14 @@ namespace PatternViewer.Converters {
         /// </summary>
         private static int GetColorValue(char[] charValue) {
             string s = new string(charValue);
-            int t = Int32.Parse(s, System.Globalization.NumberStyles.HexNumber);
-            return t;
+            return Int32.Parse(s, System.Globalization.NumberStyles.HexNumber);
         }
 
         private static string InverseColor(char[] charValue) {
             int v = GetColorValue(charValue);
             // XOR with 0xFF inverts one channel within 0..255, e.g. 0x20 becomes 0xDF.
             v ^= 0xFF;
-            string b = v.ToString("X2");
-            return b;
+            return v.ToString("X2");
         }
 
         private static string Convert(string color) {

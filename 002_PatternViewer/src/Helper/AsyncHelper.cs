@@ -58,7 +58,7 @@ namespace PatternViewer.Helper
 
         void RunIt(AsyncParam param, System.Action<AsyncParam> start, System.Action<AsyncParam> end)
         {
-            Action END = () =>
+            Action finish = () =>
             {
                 PostAsync(param);
                 if (end != null)
@@ -67,7 +67,7 @@ namespace PatternViewer.Helper
                 }
             };
 
-            Action s = () =>
+            Action work = () =>
             {
                 try
                 {
@@ -77,18 +77,18 @@ namespace PatternViewer.Helper
                 {
                     // Cleanup is posted back to the dispatcher thread because the window and data
                     // source belong to it.
-                    Dispatcher.BeginInvoke(END);
+                    Dispatcher.BeginInvoke(finish);
                 }
             };
             if (param.isAsync)
             {
                 // Delegate BeginInvoke runs on the thread pool; it is supported only on .NET
                 // Framework.
-                s.BeginInvoke(null, null);
+                work.BeginInvoke(null, null);
             }
             else
             {
-                s();
+                work();
             }
         }
 
@@ -108,7 +108,7 @@ namespace PatternViewer.Helper
         /// </summary>
         public void RunAsync(Action start, Action end)
         {
-            Action END = () =>
+            Action finish = () =>
             {
                 if (end != null)
                 {
@@ -116,7 +116,7 @@ namespace PatternViewer.Helper
                 }
             };
 
-            Action s = () =>
+            Action work = () =>
             {
                 try
                 {
@@ -124,10 +124,10 @@ namespace PatternViewer.Helper
                 }
                 finally
                 {
-                    Dispatcher.BeginInvoke(END);
+                    Dispatcher.BeginInvoke(finish);
                 }
             };
-            s.BeginInvoke(null, null);
+            work.BeginInvoke(null, null);
         }
     }
 }

@@ -99,10 +99,10 @@ namespace PatternViewer.Helper {
             bool save = false;
             // This fixed id marks the read-only "None" set; it is kept at index 0 so it always
             // leads the list.
-            if (VariableSet.GetVariableSet("F33F342A-D76E-4d85-B41C-FA1D5B2D980A") == null) {
+            if (VariableSet.GetVariableSet(VariableSet.DefaultId) == null) {
                 VariableSet p = new VariableSet();
                 p.Name = "None";
-                p.Id = "F33F342A-D76E-4d85-B41C-FA1D5B2D980A";
+                p.Id = VariableSet.DefaultId;
                 p.ReadOnly = true;
                 // Inserting at 0 before the "numbers" set goes in at 1 keeps the order None,
                 // Numbers.
@@ -173,17 +173,17 @@ namespace PatternViewer.Helper {
             if (defaultSet == null) {
                 ColumnSet set = new ColumnSet();
                 set.Name = "Default";
-                set.Id = "default";
+                set.Id = ColumnSet.DefaultId;
                 set.ReadOnly = true;
                 // Clones are used so that setting CellIndex does not change the shared ColumnInfo
                 // templates.
-                ColumnInfo cx = ObjectHelper.Clone(ColumnInfo.DefaultColumn);
-                cx.CellIndex = 0;
-                set.Columns.Add(cx);
+                ColumnInfo column = ObjectHelper.Clone(ColumnInfo.DefaultColumn);
+                column.CellIndex = 0;
+                set.Columns.Add(column);
 
-                cx = ObjectHelper.Clone(ColumnInfo.Notes);
-                cx.CellIndex = 1;
-                set.Columns.Add(cx);
+                column = ObjectHelper.Clone(ColumnInfo.Notes);
+                column.CellIndex = 1;
+                set.Columns.Add(column);
                 c.Add(set);
                 SaveColumns();
             }

@@ -41,8 +41,7 @@ namespace PatternViewer.Helper
                         if (f.Selected)
                         {
                             TextMatcher tm = new TextMatcher(f, dataColumns);
-                            IList<Match> list = tm.Matches(row, i);
-                            matches.AddRange(list);
+                            matches.AddRange(tm.Matches(row, i));
                         }
                     }
                 }
@@ -52,16 +51,16 @@ namespace PatternViewer.Helper
                 StringBuilder sb = new StringBuilder();
                 for (int j = 0; j < charArray.Length; j++)
                 {
-                    bool flag = false;
+                    bool inMatch = false;
                     foreach (Match match in matches)
                     {
                         if (j >= match.Index && j < match.Index + match.Length)
                         {
-                            flag = true;
+                            inMatch = true;
                             break;
                         }
                     }
-                    if (flag && mt.Type == MatchText.MatchType.Normal)
+                    if (inMatch && mt.Type == MatchText.MatchType.Normal)
                     {
                         // Leaving a run closes it. The first entry may be an empty Normal run
                         // when a match begins at position 0.
@@ -70,7 +69,7 @@ namespace PatternViewer.Helper
                         texts.Add(mt);
                         mt = new MatchText(MatchText.MatchType.Match, "");
                     }
-                    else if (!flag && mt.Type == MatchText.MatchType.Match)
+                    else if (!inMatch && mt.Type == MatchText.MatchType.Match)
                     {
                         mt.Text = sb.ToString();
                         sb.Length = 0;
@@ -195,8 +194,7 @@ namespace PatternViewer.Helper
             // Expects the grid's ItemsSource to be a DataGridCollectionView over an
             // IRowCollection. Any other source throws on the cast.
             DataGridCollectionView view = (DataGridCollectionView)grid.ItemsSource;
-            IRowCollection ds = (IRowCollection)view.SourceCollection;
-            return ds;
+            return (IRowCollection)view.SourceCollection;
         }
 
         public RowModel QuickFindNext(Find find, RowModel startRow, DataGridControl grid)
@@ -368,8 +366,8 @@ namespace PatternViewer.Helper
         }
 
         /// <summary>
-        /// Selects rows found by every selected Find across all sets. When no Find is selected, b
-        /// stays false and nothing is selected.
+        /// Selects rows found by every selected Find across all sets. When no Find is selected,
+        /// matchedByAll stays false and nothing is selected.
         /// </summary>
         public void SelectCommon(ICollection<FindBase> findSets, IRowCollection dataSource)
         {
@@ -377,16 +375,17 @@ namespace PatternViewer.Helper
             sh.ClearSelection(dataSource);
             foreach (RowModel rm in dataSource.IterateDetails(false))
             {
-                bool b = false;
+                bool matchedByAll = false;
                 foreach (Find f in IterateAny(findSets))
                 {
-                    b = f.Matches.Contains(rm);
-                    if (!b)
+                    matchedByAll = f.Matches.Contains(rm);
+                    if (!matchedByAll)
                     {
                         break;
                     }
                 }
-                if (b)
+                if (matchedByAll)
+
                 {
                     sh.SelectItem(rm, dataSource, false);
                 }

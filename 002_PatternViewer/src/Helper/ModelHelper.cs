@@ -37,15 +37,13 @@ namespace PatternViewer.Helper
                 remainder = null;
                 return result;
             }
-            String subStr = remainder.Substring(0, length);
-            String newRemainder = remainder.Substring(length);
-            result = subStr;
-            remainder = newRemainder;
+            result = remainder.Substring(0, length);
+            remainder = remainder.Substring(length);
             return result;
         }
 
         /// <summary>
-        /// Fills row.Cells using this layout: each column before the note column gives two cells
+        /// Fills row.Cells using this layout: each column before the default column gives two cells
         /// (its data, then a delimiter or ""). The second-to-last cell holds the unparsed rest of
         /// the line, and the last cell holds the notes. Returns false if the line does not fit the
         /// columns, and the caller then attaches the row as a child of the previous row that
@@ -101,14 +99,14 @@ namespace PatternViewer.Helper
                 try
                 {
                     ColumnInfo column = columns[cnt];
-                    // The note column takes whatever text is left, unparsed.
-                    if (cnt == columns.Count - 2) // note column
+                    // The default column takes whatever text is left, unparsed.
+                    if (cnt == columns.Count - 2) // default column
                     {
                         // A Fixed column longer than the line leaves remainder null.
                         values[++cellIndex] = remainder ?? "";
                         break;
                     }
-                    // If the text runs out before the note column, the line does not match the
+                    // If the text runs out before the default column, the line does not match the
                     // layout.
                     if (String.IsNullOrEmpty(remainder))
                     {
@@ -128,8 +126,7 @@ namespace PatternViewer.Helper
                         // a match found later in the text counts as a failure.
                         if (match.Success && match.Index == 0)
                         {
-                            int length = match.Length;
-                            data = Split(length, ref remainder);
+                            data = Split(match.Length, ref remainder);
                             values[++cellIndex] = data;
                             values[++cellIndex] = "";
                         }
@@ -147,18 +144,18 @@ namespace PatternViewer.Helper
                             // A PostRegEx column cuts the text before the match. For example, with
                             // "a,b" and a match of "," at index 1, IncludeDelimiter gives the
                             // cells "a," and "", and without it gives "a" and ",".
-                            int index2 = match.Index;
+                            int dataLength = match.Index;
                             if (column.IncludeDelimiter)
                             {
-                                index2 += match.Length;
+                                dataLength += match.Length;
                             }
 
-                            data = Split(index2, ref remainder);
+                            data = Split(dataLength, ref remainder);
                             if (!column.IncludeDelimiter)
                             {
-                                string imbeznic = Split(match.Length, ref remainder);
+                                string delimiter = Split(match.Length, ref remainder);
                                 values[++cellIndex] = data;
-                                values[++cellIndex] = imbeznic;
+                                values[++cellIndex] = delimiter;
                             }
                             else
                             {
@@ -356,7 +353,7 @@ namespace PatternViewer.Helper
 
 
 
-        #region Ierators
+        #region Iterators
         /// <summary>
         /// Goes forward in display order starting at start, including it. If start is a child, its
         /// remaining siblings come first and then the following parents, each followed by its
@@ -452,8 +449,7 @@ namespace PatternViewer.Helper
                     }
                     dataSourceIndex = dataSource.IndexOf(start.Parent);
                 }
-                int nextIndex = dataSourceIndex;
-                for (int cnt = nextIndex; cnt >= 0; cnt--)
+                for (int cnt = dataSourceIndex; cnt >= 0; cnt--)
                 {
                     RowModel parent = (RowModel)dataSource.GetItemAt(cnt);
                     yield return parent;
@@ -588,11 +584,12 @@ namespace PatternViewer.Helper
                 foreach(FindBase find in view.Properties.Finds)
                 {
                     find.MarkerBar = null;
-                    foreach (Find finds in find.Finds)
+                    foreach (Find subFind in find.Finds)
                     {
-                        if (finds.MarkerBar != null)
+                        if (subFind.MarkerBar != null)
                         {
-                            finds.MarkerBar = null;
+                            subFind.MarkerBar = null;
+
                         }
                     }
                 }

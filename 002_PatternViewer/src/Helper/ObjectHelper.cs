@@ -65,10 +65,7 @@ namespace PatternViewer.Helper
         public static ObservableCollection<ColumnSet> Clone(
             ObservableCollection<ColumnSet> obj)
         {
-            ObservableCollection<ColumnSet> clone =
-                (ObservableCollection<ColumnSet>) CloneObject (obj);
-
-            return clone;
+            return (ObservableCollection<ColumnSet>) CloneObject (obj);
         }
 
         public static ObservableCollection<VariableSet> Clone(
@@ -104,9 +101,7 @@ namespace PatternViewer.Helper
 
                 serializer.Serialize(sw, obj);
 
-                string serializedString = sw.ToString();
-
-                return serializedString;
+                return sw.ToString();
             }
             catch (Exception ex)
             {
@@ -129,8 +124,7 @@ namespace PatternViewer.Helper
             string xml1 = ToXml(obj1);
             string xml2 = ToXml(obj2);
 
-            bool result = xml1 == xml2;
-            return result;
+            return xml1 == xml2;
         }
 
         public static ObservableCollection<PatternViewProperties> ReadMRUFiles(
@@ -142,11 +136,8 @@ namespace PatternViewer.Helper
             XmlSerializer serializer = new XmlSerializer(
                      typeof(ObservableCollection<PatternViewProperties>),
                      new Type[] { typeof(Find), typeof(FindSet) });
-            ObservableCollection<PatternViewProperties> mru =
-                (ObservableCollection<PatternViewProperties>)Read(path,
-                                                                  serializer);
-
-            return mru;
+            return (ObservableCollection<PatternViewProperties>)Read(path,
+                                                                     serializer);
         }
 
         public static void SaveMRUFiles(string path,
@@ -184,7 +175,7 @@ namespace PatternViewer.Helper
                             col.Type == ColumnInfo.ColumnType.PreRegEx)
                         {
                             text = col.Exp.Text;
-                            System.Text.RegularExpressions.Regex cols = col.Exp.RegEx;
+                            System.Text.RegularExpressions.Regex regex = col.Exp.RegEx;
                         }
                     }
                     catch (Exception e)
@@ -207,28 +198,19 @@ namespace PatternViewer.Helper
 
         public static Preferences ReadPreferences(string path)
         {
-            Preferences preferences =
-                (Preferences)Read(path, typeof(Preferences));
-
-            return preferences;
+            return (Preferences)Read(path, typeof(Preferences));
         }
 
         public static ObservableCollection<VariableSet> ReadVariables(string path)
         {
-            ObservableCollection<VariableSet> variableSetList =
-                (ObservableCollection<VariableSet>)Read(path,
-                                                       typeof (ObservableCollection<VariableSet>));
-
-            return variableSetList;
+            return (ObservableCollection<VariableSet>)Read(path,
+                                                           typeof (ObservableCollection<VariableSet>));
         }
 
         public static ObservableCollection<string> ReadQuickFinds(string path)
         {
-            ObservableCollection<string> finds =
-                (ObservableCollection<string>)Read(path,
-                                                   typeof(ObservableCollection<string>));
-
-            return finds;
+            return (ObservableCollection<string>)Read(path,
+                                                      typeof(ObservableCollection<string>));
         }
 
         /// <summary>
@@ -312,8 +294,8 @@ namespace PatternViewer.Helper
                 new XmlSerializer(typeof (ObservableCollection<FindBase>),
                                   new Type[] {typeof(Find), typeof(FindSet)});
 
-            object o = Read(path, serializer);
-            return (ObservableCollection<FindBase>)o;
+            return (ObservableCollection<FindBase>)Read(path, serializer);
+
         }
 
         public static void SaveSearches(string path, ObservableCollection<FindBase> obj)

@@ -16,11 +16,11 @@ namespace PatternViewer.Helper
     {
         public int Compare(Object x, Object y)
         {
-            var sortAX = (bool)(x);
-            var sortDY = (bool)(y);
-            if (sortAX == sortDY)
+            var left = (bool)(x);
+            var right = (bool)(y);
+            if (left == right)
                 return 0;
-            if (sortAX)
+            if (left)
                 return -1;
 
             return 1;
@@ -33,22 +33,22 @@ namespace PatternViewer.Helper
     {
         public int Compare(Object x, Object y)
         {
-            var sortAX = (RowModel)x;
-            var sortDY = (RowModel)y;
+            var leftRow = (RowModel)x;
+            var rightRow = (RowModel)y;
 
-            if (sortAX == sortDY)
+            if (leftRow == rightRow)
                 return 0;
-            if (sortAX.HasBookmark == sortDY.HasBookmark)
+            if (leftRow.HasBookmark == rightRow.HasBookmark)
             {
                 // Index ties return 1 rather than 0, so two distinct rows with the same Index
                 // never compare as equal.
-                if (sortAX.Index >= sortDY.Index)
+                if (leftRow.Index >= rightRow.Index)
                     return 1;
                 else
                     return -1;
 
             }
-            if (!sortAX.HasBookmark)
+            if (!leftRow.HasBookmark)
                 return 1;
 
             return -1;
@@ -61,20 +61,20 @@ namespace PatternViewer.Helper
     {
         public int Compare(Object x, Object y)
         {
-            var sortAX = (RowModel)x;
-            var sortDY = (RowModel)y;
+            var leftRow = (RowModel)x;
+            var rightRow = (RowModel)y;
 
-            if (sortAX == sortDY)
+            if (leftRow == rightRow)
                 return 0;
-            if (sortAX.Selected == sortDY.Selected)
+            if (leftRow.Selected == rightRow.Selected)
             {
-                if (sortAX.Index >= sortDY.Index)
+                if (leftRow.Index >= rightRow.Index)
                     return 1;
                 else
                     return -1;
 
             }
-            if (!sortAX.Selected)
+            if (!leftRow.Selected)
                 return 1;
 
             return -1;
@@ -89,19 +89,19 @@ namespace PatternViewer.Helper
     {
         public int Compare(Object x, Object y)
         {
-            var sortAX = (RowModel)x;
-            var sortDY = (RowModel)y;
+            var leftRow = (RowModel)x;
+            var rightRow = (RowModel)y;
 
-            var left = !(sortAX.ExpandState == ExpandState.None);
-            var right = !(sortDY.ExpandState == ExpandState.None);
+            var left = !(leftRow.ExpandState == ExpandState.None);
+            var right = !(rightRow.ExpandState == ExpandState.None);
 
             // The same instance compares equal before any state is checked, keeping Compare(x, x)
             // at 0.
-            if (sortAX == sortDY)
+            if (leftRow == rightRow)
                 return 0;
             if (left == right)
             {
-                if (sortAX.Index >= sortDY.Index)
+                if (leftRow.Index >= rightRow.Index)
                     return 1;
                 else
                     return -1;
@@ -133,33 +133,33 @@ namespace PatternViewer.Helper
         public int Compare(Object x, Object y)
         {
 
-            var sortAX = (string)(x);
-            var sortDY = (string)(y);
+            var left = (string)(x);
+            var right = (string)(y);
 
             // In number mode, text that parses as a number is compared by value, e.g. "9" before
             // "10", which ordinal text order would reverse.
             if (View.Properties.ComparisonType == ComparisonType.Number)
             {
-                double numberSortAX = 0, numberSortDY = 0;
+                double leftNumber = 0, rightNumber = 0;
                 // NumberStyles.Any with a null provider uses the current culture, so separators
                 // such as "1,5" are read by that culture's rules.
-                bool bnA = Double.TryParse(sortAX, NumberStyles.Any, null, out numberSortAX);
-                bool bnD = Double.TryParse(sortDY, NumberStyles.Any, null, out numberSortDY);
-                if (bnA && bnD)
+                bool leftIsNumber = Double.TryParse(left, NumberStyles.Any, null, out leftNumber);
+                bool rightIsNumber = Double.TryParse(right, NumberStyles.Any, null, out rightNumber);
+                if (leftIsNumber && rightIsNumber)
                 {
-                    if (numberSortAX == numberSortDY)
+                    if (leftNumber == rightNumber)
                         return 0;
-                    if (numberSortAX < numberSortDY)
+                    if (leftNumber < rightNumber)
                         return -1;
                     return 1;
                 }
-                else if (bnA)
+                else if (leftIsNumber)
                 {
                     // A parseable value sorts after an unparseable one, so plain text comes before
                     // numbers.
                     return 1;
                 }
-                else if (bnD)
+                else if (rightIsNumber)
                 {
                     return -1;
                 }
@@ -167,10 +167,10 @@ namespace PatternViewer.Helper
                 {
                     // When neither side is a number, fall back to ordinal text order, as in the
                     // non-number mode.
-                    return String.CompareOrdinal(sortAX, sortDY);
+                    return String.CompareOrdinal(left, right);
                 }
             }
-            return String.CompareOrdinal(sortAX, sortDY);
+            return String.CompareOrdinal(left, right);
         }
     }
 }

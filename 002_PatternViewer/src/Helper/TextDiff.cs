@@ -88,16 +88,16 @@ namespace PatternViewer.Helper
         {
             IList<string> factors1 = new List<string>();
             IList<string> factors2 = new List<string>();
-            string temp1 = s1;
-            string temp2 = s2;
-            while (temp1 != null)
+            string rest1 = s1;
+            string rest2 = s2;
+            while (rest1 != null)
             {
-                temp1 = Split(factors1, temp1);
+                rest1 = Split(factors1, rest1);
             }
 
-            while (temp2 != null)
+            while (rest2 != null)
             {
-                temp2 = Split(factors2, temp2);
+                rest2 = Split(factors2, rest2);
             }
 
             if (factors1.Count != factors2.Count)
@@ -107,9 +107,7 @@ namespace PatternViewer.Helper
 
             if (factors1.Count > 0)
             {
-                string s11 = factors1[0];
-                string s12 = factors2[0];
-                if (s11 != s12)
+                if (factors1[0] != factors2[0])
                 {
                     return false;
                 }
@@ -127,8 +125,7 @@ namespace PatternViewer.Helper
         {
             DiffEngine diff = new DiffEngine(this);
             diff.ProcessDiff(new DiffList(src), new DiffList(dest), DiffEngineLevel.SlowPerfect);
-            ArrayList diffArrayList = diff.DiffReport();
-            return diffArrayList;
+            return diff.DiffReport();
         }
 
         #region IComparer Members
@@ -142,8 +139,7 @@ namespace PatternViewer.Helper
             RowModel s1 = x as RowModel;
             RowModel s2 = y as RowModel;
 
-            int diff = this.Match(s1.Text, s2.Text) ? 0 : 1;
-            return diff;
+            return this.Match(s1.Text, s2.Text) ? 0 : 1;
         }
 
         #endregion
@@ -204,8 +200,7 @@ namespace PatternViewer.Helper
         {
             DiffEngine diff = new DiffEngine(this);
             diff.ProcessDiff(new DiffList(src), new DiffList(dest), DiffEngineLevel.SlowPerfect);
-            ArrayList diffArrayList = diff.DiffReport();
-            return diffArrayList;
+            return diff.DiffReport();
         }
 
         #region IComparer Members
@@ -214,9 +209,8 @@ namespace PatternViewer.Helper
         {
             RowModel s1 = x as RowModel;
             RowModel s2 = y as RowModel;
-            string a = s1.Cells[1];
-            string b = s2.Cells[1];
             comparisons++;
+
             // Equal hashes count as equal rows, so a rare hash collision can pair two different
             // lines.
             int diff = hashSrc[s1.Index] == hashDest[s2.Index] ? 0 : 1;

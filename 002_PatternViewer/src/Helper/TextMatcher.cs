@@ -69,9 +69,9 @@ namespace PatternViewer.Helper
             }
 
             CellModel cm = cols.GetCell(model, cIndex);
-            MatchCollection col = regEx.Matches(cm.Content);
+            MatchCollection regexMatches = regEx.Matches(cm.Content);
             List<Match> matches = new List<Match>();
-            foreach (Match match in col)
+            foreach (Match match in regexMatches)
             {
                 matches.Add(match);
             }

@@ -10,15 +10,15 @@ namespace PatternViewer.Helper
     /// </summary>
     class TimerHelper
     {
-        DispatcherTimer selectionTimer;
+        DispatcherTimer timer;
 
         public TimerHelper(TimerDelegate d)
         {
             del = d;
-            selectionTimer = new DispatcherTimer();
-            selectionTimer.Tick += new EventHandler(timer_Tick);
-            selectionTimer.Interval = TimeSpan.FromMilliseconds(100);
-            selectionTimer.IsEnabled = true;
+            timer = new DispatcherTimer();
+            timer.Tick += new EventHandler(timer_Tick);
+            timer.Interval = TimeSpan.FromMilliseconds(100);
+            timer.IsEnabled = true;
         }
 
         TimerDelegate del;
@@ -26,7 +26,7 @@ namespace PatternViewer.Helper
         void timer_Tick(object sender, EventArgs e)
         {
             // Disabling the timer first makes the callback one-shot.
-            selectionTimer.IsEnabled = false;
+            timer.IsEnabled = false;
 
             del();
         }

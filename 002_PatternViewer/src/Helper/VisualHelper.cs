@@ -95,9 +95,9 @@ namespace PatternViewer.Helper
 
                     // The walk up the base types also matches derived classes; interfaces are
                     // never matched.
-                    for (Type intf = child.GetType(); intf != null; intf = intf.BaseType)
+                    for (Type type = child.GetType(); type != null; type = type.BaseType)
                     {
-                        if (intf.Equals(t))
+                        if (type.Equals(t))
                         {
                             return child;
                         }
