@@ -9,8 +9,8 @@ using PatternViewer.Helper;
 
 namespace PatternViewer.View {
     public partial class DiffWindow : Window, IStatusConsumer {
-        DiffView c1;
-        DiffView c2;
+        DiffView view1;
+        DiffView view2;
 
         public DiffWindow(DiffRowCollection ds1, DiffRowCollection ds2, DiffResult dr1, DiffResult dr2, string title1, string title2) {
             InitializeComponent();
@@ -21,31 +21,31 @@ namespace PatternViewer.View {
             border2.IsKeyboardFocusWithinChanged += new DependencyPropertyChangedEventHandler(border_IsKeyboardFocusWithinChanged);
 
             DataContext = this;
-            c1 = new DiffView();
-            c1.HorizontalAlignment = HorizontalAlignment.Stretch;
-            c1.VerticalAlignment = VerticalAlignment.Stretch;
-            border1.Child = c1;
-            // c1 is hooked before Diff but c2 only after it, so c2's scroll changes made while
-            // Diff fills it are not echoed back to c1.
-            c1.VerticalScrollChangedEvent += new VerticalScrollChanged(PatternViewBase_VerticalScrollChangedEvent);
+            view1 = new DiffView();
+            view1.HorizontalAlignment = HorizontalAlignment.Stretch;
+            view1.VerticalAlignment = VerticalAlignment.Stretch;
+            border1.Child = view1;
+            // view1 is hooked before Diff but view2 only after it, so view2's scroll changes made
+            // while Diff fills it are not echoed back to view1.
+            view1.VerticalScrollChangedEvent += new VerticalScrollChanged(PatternViewBase_VerticalScrollChangedEvent);
 
-            c2 = new DiffView();
-            c2.HorizontalAlignment = HorizontalAlignment.Stretch;
-            c2.VerticalAlignment = VerticalAlignment.Stretch;
-            border2.Child = c2;
+            view2 = new DiffView();
+            view2.HorizontalAlignment = HorizontalAlignment.Stretch;
+            view2.VerticalAlignment = VerticalAlignment.Stretch;
+            border2.Child = view2;
 
             Title1.Text = title1;
             Title2.Text = title2;
 
-            c1.grid.Margin = new Thickness(2);
-            c2.grid.Margin = new Thickness(2);
-            c1.grid.BorderThickness = new Thickness(1, 0, 1, 1);
-            c2.grid.BorderThickness = new Thickness(1, 0, 1, 1);
+            view1.grid.Margin = new Thickness(2);
+            view2.grid.Margin = new Thickness(2);
+            view1.grid.BorderThickness = new Thickness(1, 0, 1, 1);
+            view2.grid.BorderThickness = new Thickness(1, 0, 1, 1);
 
-            // c1 fills both panes and is given c2 as its partner.
-            c1.Diff(ds1, ds2, dr1, dr2, c2);
+            // view1 fills both panes and is given view2 as its partner.
+            view1.Diff(ds1, ds2, dr1, dr2, view2);
 
-            c2.VerticalScrollChangedEvent += new VerticalScrollChanged(PatternViewBase_VerticalScrollChangedEvent);
+            view2.VerticalScrollChangedEvent += new VerticalScrollChanged(PatternViewBase_VerticalScrollChangedEvent);
         }
 
         public static readonly DependencyProperty SelectedViewProperty =
@@ -119,10 +119,10 @@ namespace PatternViewer.View {
         /// </summary>
         void PatternViewBase_VerticalScrollChangedEvent(object sender, int verticalOffset) {
             PatternViewBase p = (PatternViewBase)sender;
-            if (p == c1) {
-                c2.SetVerticalScrollOffset(verticalOffset);
+            if (p == view1) {
+                view2.SetVerticalScrollOffset(verticalOffset);
             } else {
-                c1.SetVerticalScrollOffset(verticalOffset);
+                view1.SetVerticalScrollOffset(verticalOffset);
             }
         }
 
@@ -132,8 +132,8 @@ namespace PatternViewer.View {
         private void OnCopyDiffRows(object sender, ExecutedRoutedEventArgs e) {
             // From inside a pane e.Source is the pane's grid, not the pane, so the pane that last
             // had the focus is used; before any pane had it, the left one.
-            DiffView w = SelectedView ?? c1;
-            w.CopyDiffRows();
+            DiffView view = SelectedView ?? view1;
+            view.CopyDiffRows();
         }
     }
 }

@@ -154,13 +154,13 @@ namespace PatternViewer.View
         {
 
             Point mousePos = re.GetPosition(MainCanvas);
-            var o = GetMarker(mousePos.Y);
-            if (o != null)
+            var marker = GetMarker(mousePos.Y);
+            if (marker != null)
             {
                 this.Cursor = System.Windows.Input.Cursors.Hand;
                 onMarker = true;
                 if (MarkerHover != null)
-                    MarkerHover(o, true);
+                    MarkerHover(marker, true);
             }
             else
             {
@@ -175,12 +175,12 @@ namespace PatternViewer.View
         {
             Point mousePos = re.GetPosition(MainCanvas);
             double click = mousePos.Y;
-            var o = GetMarker(click);
-            if (o != null)
+            var marker = GetMarker(click);
+            if (marker != null)
             {
 
                 if (MarkerClicked != null)
-                    MarkerClicked(o.DisplayIndex);
+                    MarkerClicked(marker.DisplayIndex);
                 return;
             }
             // Scales the click height to a row index, e.g. a click at 150 on a 300-pixel canvas
@@ -214,10 +214,10 @@ namespace PatternViewer.View
             // The old selection line is cleared first, so none stays when no line is drawn below.
             MainCanvas.SelectedRowVisual.RenderOpen().Close();
 
-            RowModel index = markable.View.GlobalCurrentItem;
-            if (index == null)
+            RowModel currentRow = markable.View.GlobalCurrentItem;
+            if (currentRow == null)
                 return;
-            int displayIndex = index.DisplayIndex;
+            int displayIndex = currentRow.DisplayIndex;
             // A negative DisplayIndex has no position on the bar, so no selection line is drawn.
             if (displayIndex < 0)
                 return;
@@ -227,9 +227,9 @@ namespace PatternViewer.View
             using (DrawingContext dc = drawingVisual.RenderOpen())
             {
 
-                int delta = GetSelectedRowMarkerPos(displayIndex);
-                Point p = new Point(0, delta);
-                Point p2 = new Point(MainCanvas.ActualWidth, delta);
+                int y = GetSelectedRowMarkerPos(displayIndex);
+                Point p = new Point(0, y);
+                Point p2 = new Point(MainCanvas.ActualWidth, y);
                 Pen pen = new Pen(GetInverseColor(), 1);
 
                 dc.DrawLine(pen, p, p2);
@@ -254,13 +254,13 @@ namespace PatternViewer.View
             DrawingVisual drawingVisual = MainCanvas.Visual;
             markerPos.Clear();
 
-            int counter = 0;
+            int markerCount = 0;
             using (DrawingContext dc = drawingVisual.RenderOpen())
             {
                 // Marker drawing is delegated to the markable with a horizontal inset of 3 and a
                 // width 4 pixels short of the canvas; it fills markerPos and returns the marker
                 // count shown in the tooltip.
-                counter = markable.Draw(markerPos, dc, 3, (int)MainCanvas.ActualWidth - 4);
+                markerCount = markable.Draw(markerPos, dc, 3, (int)MainCanvas.ActualWidth - 4);
             }
             // Redrawn after the markers because the selection line is placed from the same height
             // and row count.
@@ -272,11 +272,11 @@ namespace PatternViewer.View
                 {
                     SetButtonToolTipTitle(markable.ToolTipTitle);
 
-                    var str = markable.ToolTipDescription;
-                    if (str == null)
-                        toolTip.Description = counter + " Row(s)";
+                    var description = markable.ToolTipDescription;
+                    if (description == null)
+                        toolTip.Description = markerCount + " Row(s)";
                     else
-                        toolTip.Description = str + "\r\n" + counter + " Row(s)";
+                        toolTip.Description = description + "\r\n" + markerCount + " Row(s)";
                 }
             }
 
@@ -291,13 +291,13 @@ namespace PatternViewer.View
         {
             SolidColorBrush sb = (SolidColorBrush)BrushHelper.GetBrush(bg);
             Color c = sb.Color;
-            Color clr = Color.FromRgb(255, 0, 0);
+            Color clr = Colors.Red;
             if (c.G < c.R)
             {
                 clr = Colors.Green;
                 if (c.B < c.G)
                 {
-                    clr = Color.FromRgb(0, 0, 255);
+                    clr = Colors.Blue;
 
                 }
             }
@@ -305,15 +305,14 @@ namespace PatternViewer.View
             {
                 if (c.B < c.R)
                 {
-                    clr = Color.FromRgb(0, 0, 255);
+                    clr = Colors.Blue;
                 }
             }
             int bri = c.R + c.G + c.B;
             if (bri < 150)
-                clr = Color.FromRgb(255, 0, 0);
+                clr = Colors.Red;
 
-            Brush pen_brush = BrushHelper.GetBrush(clr.ToString());
-            return pen_brush;
+            return BrushHelper.GetBrush(clr.ToString());
         }
 
 

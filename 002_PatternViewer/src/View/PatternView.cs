@@ -41,9 +41,9 @@ namespace PatternViewer.View
 
         public override bool CanSort { get { return true; } }
 
-        public void SetItemScrollingBehavior(bool immediate)
+        public void SetItemScrollingBehavior(bool deferred)
         {
-            grid.ItemScrollingBehavior = immediate ? ItemScrollingBehavior.Deferred : ItemScrollingBehavior.Immediate;
+            grid.ItemScrollingBehavior = deferred ? ItemScrollingBehavior.Deferred : ItemScrollingBehavior.Immediate;
         }
 
         public void OnAddBookmark(int index)
@@ -52,24 +52,24 @@ namespace PatternViewer.View
             // bookmarks them.
             if (index == 0)
             {
-                foreach (RowModel mergedRow in DataSource.SelectedItems)
+                foreach (RowModel row in DataSource.SelectedItems)
                 {
-                    if (mergedRow.HasBookmark)
+                    if (row.HasBookmark)
                     {
-                        bookMarks.Matches.Remove(mergedRow);
-                        mergedRow.BookmarkIndex = 0;
+                        bookMarks.Matches.Remove(row);
+                        row.BookmarkIndex = 0;
                     }
                 }
             }
             else
             {
-                foreach (RowModel mergedRow in DataSource.SelectedItems)
+                foreach (RowModel row in DataSource.SelectedItems)
                 {
                     // A row is added to Matches only once. A row that is already bookmarked just
                     // gets its index replaced.
-                    if (!mergedRow.HasBookmark)
-                        bookMarks.Matches.Add(mergedRow);
-                    mergedRow.BookmarkIndex = index;
+                    if (!row.HasBookmark)
+                        bookMarks.Matches.Add(row);
+                    row.BookmarkIndex = index;
                 }
             }
             bookMarks.MarkerBar.Draw();
@@ -78,14 +78,14 @@ namespace PatternViewer.View
         public override void OnAddBookmark(Object sender, RoutedEventArgs e)
         {
             RibbonMenuItem cmd = (RibbonMenuItem)sender;
-            RowModel mergedRow = GlobalCurrentItem;
-            if (mergedRow == null)
+            RowModel row = GlobalCurrentItem;
+            if (row == null)
                 return;
-            if (!mergedRow.HasBookmark)
-                bookMarks.Matches.Add(mergedRow);
+            if (!row.HasBookmark)
+                bookMarks.Matches.Add(row);
             // Tag must hold an integer string, otherwise int.Parse throws.
-            mergedRow.BookmarkIndex = int.Parse((string)cmd.Tag);
-            ac.Info("Add bookmark" + mergedRow.BookmarkIndex);
+            row.BookmarkIndex = int.Parse((string)cmd.Tag);
+            Log.Info("Add bookmark" + row.BookmarkIndex);
             ShowColumn("Bookmark");
             bookMarks.MarkerBar.Draw();
         }
@@ -173,11 +173,11 @@ namespace PatternViewer.View
             // Backward searches start from the Tail when there is no current row.
             RowModel start = (GlobalCurrentItem == null) ? DataSource.Tail : GlobalCurrentItem;
             RowModel next = null;
-            foreach (RowModel mergedRow in ModelHelper.ReverseIterateDetails(start, grid))
+            foreach (RowModel row in ModelHelper.ReverseIterateDetails(start, grid))
             {
-                if (mergedRow != start && mergedRow.BookmarkIndex == index)
+                if (row != start && row.BookmarkIndex == index)
                 {
-                    next = mergedRow;
+                    next = row;
                     break;
                 }
             }
@@ -195,11 +195,11 @@ namespace PatternViewer.View
                 return;
             RowModel start = (GlobalCurrentItem == null) ? DataSource.Tail : GlobalCurrentItem;
             RowModel next = null;
-            foreach (RowModel mergedRow in ModelHelper.ReverseIterateDetails(start, grid))
+            foreach (RowModel row in ModelHelper.ReverseIterateDetails(start, grid))
             {
-                if (mergedRow != start && mergedRow.HasBookmark)
+                if (row != start && row.HasBookmark)
                 {
-                    next = mergedRow;
+                    next = row;
                     break;
                 }
             }
@@ -226,10 +226,10 @@ namespace PatternViewer.View
                 return;
             SelectionHelper sh = new SelectionHelper();
             sh.ClearSelection(DataSource);
-            foreach (RowModel mergedRow in bookMarks.Matches)
+            foreach (RowModel row in bookMarks.Matches)
             {
-                if (mergedRow.BookmarkIndex == index)
-                    sh.SelectItem(mergedRow, DataSource, false);
+                if (row.BookmarkIndex == index)
+                    sh.SelectItem(row, DataSource, false);
             }
         }
 
@@ -283,7 +283,7 @@ namespace PatternViewer.View
         {
             ModelHelper hlp = new ModelHelper(ds);
             bool hasNotes = false;
-            RowModel mrow = null;
+            RowModel parentRow = null;
             foreach (string row in rows)
             {
                 RowModel dataRow = new RowModel();
@@ -291,17 +291,17 @@ namespace PatternViewer.View
                  // other line becomes a sub row of the latest top-level row. The very first line
                  // is always top-level, even when it is a continuation line.
                  bool level0 = hlp.RefreshCells(dataRow, row);
-                 if (mrow == null || level0)
+                 if (parentRow == null || level0)
                  {
-                     mrow = dataRow;
+                     parentRow = dataRow;
                      ds.AddItem(null, dataRow);
                  }
                  else
-                     ds.AddItem(mrow, dataRow);
+                     ds.AddItem(parentRow, dataRow);
                  // This is recomputed on every line, so a parent ends as Expanded once it has
                  // gained a child and stays None otherwise. For example, lines A, a1, B leave A
                  // Expanded and B None.
-                 mrow.ExpandState = (mrow.SubItems.Count == 0) ? ExpandState.None : ExpandState.Expanded;
+                 parentRow.ExpandState = (parentRow.SubItems.Count == 0) ? ExpandState.None : ExpandState.Expanded;
                  if (!hasNotes)
                     hasNotes = !String.IsNullOrEmpty(dataRow.Notes);
                 // Bookmarks already stored in the loaded text are registered so the marker bar and
@@ -376,14 +376,14 @@ namespace PatternViewer.View
             //only match new rows
             fhl.Match(this, tail == null ? DataSource.Head : tail.Next);
 
-            Action ad = new Action(() =>
+            Action scrollToEnd = new Action(() =>
             {
                 // restore
                 SetVerticalScrollOffset(offset + rowCount);
             });
             // The rowCount check is always true here, because an empty load has already returned.
             if (atBottom && rowCount != 0)
-                Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, ad);
+                Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, scrollToEnd);
         }
 
         void InsertRows(string text)
@@ -440,7 +440,7 @@ namespace PatternViewer.View
 
         public void ApplyFindChanges(ObservableCollection<FindBase> finds)
         {
-            ac.Info(this + ":Apply find changes");
+            Log.Info(this + ":Apply find changes");
             this.Properties.Finds = finds;
             FindHelper fh = new FindHelper();
             fh.Match(this);
@@ -450,7 +450,7 @@ namespace PatternViewer.View
         {
             try
             {
-                ac.Info(this + ":Apply col changes");
+                Log.Info(this + ":Apply col changes");
                 properties.RefreshColumns();
                 ColumnSet csNew = ColumnSet.GetColumnSet(this.Properties.ColumnSetId);
                 // If the resolved column set equals the current one, it is only swapped in and the
@@ -480,12 +480,11 @@ namespace PatternViewer.View
             {
                 grid.Visibility = Visibility.Visible;
             }
-            // empty is the top-level row count and filled is the count of the remaining rows. For
-            // example, 5 and 100 give a ratio of 0.05, which is below 0.1 and triggers the
-            // warning.
-            int empty = DataSource.Count;
-            int filled = DataSource.TotalRowCount - DataSource.Count;
-            if (filled != 0 && empty != 0 && (empty / (double)filled) < 0.1)
+            // For example, 5 top-level rows and 100 sub rows give a ratio of 0.05, which is below
+            // 0.1 and triggers the warning.
+            int topLevelCount = DataSource.Count;
+            int subRowCount = DataSource.TotalRowCount - DataSource.Count;
+            if (subRowCount != 0 && topLevelCount != 0 && (topLevelCount / (double)subRowCount) < 0.1)
                 Status.TempStatus = this.Properties.PathName + " does not seem to follow column definition rules for group:" + DataSource.Columns.Name;
         }
 
@@ -522,7 +521,7 @@ namespace PatternViewer.View
         {
             if (DataSource.Count == 0)
                 return;
-            ac.Info("Find Next:" + properties.SelectedFind);
+            Log.Info("Find Next:" + properties.SelectedFind);
             RowModel start = (GlobalCurrentItem == null) ? DataSource.Head : GlobalCurrentItem;
             FindHelper fh = new FindHelper();
             RowModel found = fh.FindNext(properties.SelectedFind, start, grid);
@@ -540,13 +539,13 @@ namespace PatternViewer.View
         {
             if (DataSource.Count == 0)
                 return;
-            ac.Info("Find Previous:" + properties.SelectedFind);
+            Log.Info("Find Previous:" + properties.SelectedFind);
             RowModel start = (GlobalCurrentItem == null) ? DataSource.Tail : GlobalCurrentItem;
             FindHelper fh = new FindHelper();
             RowModel found = fh.FindPrevious(properties.SelectedFind, start, grid);
             if (found != null)
             {
-                SetGlobalCurrentItem(found, CurrentSelectionOptions.Clear); ; ;
+                SetGlobalCurrentItem(found, CurrentSelectionOptions.Clear);
             }
             else
             {
@@ -559,7 +558,7 @@ namespace PatternViewer.View
         {
             if (DataSource.Count == 0)
                 return;
-            ac.Info("Quick Find Next:" + f);
+            Log.Info("Quick Find Next:" + f);
             RowModel start = (GlobalCurrentItem == null) ? DataSource.Head : GlobalCurrentItem;
             FindHelper fh = new FindHelper();
             RowModel found = fh.QuickFindNext(f, start, grid);
@@ -577,7 +576,7 @@ namespace PatternViewer.View
         {
             if (DataSource.Count == 0)
                 return;
-            ac.Info("Quick Find Previous:" + f);
+            Log.Info("Quick Find Previous:" + f);
             RowModel start = (GlobalCurrentItem == null) ? DataSource.Tail : GlobalCurrentItem;
             FindHelper fh = new FindHelper();
             RowModel found = fh.QuickFindPrevious(f, start, grid);
@@ -593,42 +592,42 @@ namespace PatternViewer.View
 
         public void OnSelectAllRows(object sender, RoutedEventArgs e)
         {
-            ac.Info("Select All");
+            Log.Info("Select All");
             SelectionHelper sh = new SelectionHelper();
             sh.SelectAll(DataSource);
         }
 
         public void OnInvertSelection(object sender, RoutedEventArgs e)
         {
-            ac.Info("Invert Selection");
+            Log.Info("Invert Selection");
             SelectionHelper sh = new SelectionHelper();
             sh.InvertSelection(DataSource);
         }
 
         public void OnSelectFindRows(FindBase fb)
         {
-            ac.Info("select find rows:" + fb);
+            Log.Info("select find rows:" + fb);
             FindHelper fh = new FindHelper();
             fh.Select(fb, DataSource);
         }
 
         public void OnHideFindRows(FindBase fb)
         {
-            ac.Info("hide find rows:" + fb);
+            Log.Info("hide find rows:" + fb);
             this.OnSelectFindRows(fb);
             OnHideSelectedRows();
         }
 
         public void OnShowFindRows(FindBase fb)
         {
-            ac.Info("show find rows:" + fb);
+            Log.Info("show find rows:" + fb);
             this.OnSelectFindRows(fb);
             OnShowSelectedRows();
         }
 
         public void OnDeleteFindRows(FindBase fb)
         {
-            ac.Info("delete find rows:" + fb);
+            Log.Info("delete find rows:" + fb);
             this.OnSelectFindRows(fb);
             OnDeleteSelectedRows(null, null);
         }
@@ -646,7 +645,7 @@ namespace PatternViewer.View
 
         public void OnBookmarkFindRows(FindBase fb, int index)
         {
-            ac.Info("bookmark find rows:" + fb);
+            Log.Info("bookmark find rows:" + fb);
             this.OnSelectFindRows(fb);
             OnAddBookmark(index);
             SelectCurrentRow();
@@ -654,35 +653,35 @@ namespace PatternViewer.View
 
         public void OnSelectNotThisFindRows(FindBase fb)
         {
-            ac.Info("select !find rows:" + fb);
+            Log.Info("select !find rows:" + fb);
             FindHelper fh = new FindHelper();
             fh.SelectNotThis(fb, DataSource);
         }
 
         public void OnHideNotThisFindRows(FindBase fb)
         {
-            ac.Info("hide !find rows:" + fb);
+            Log.Info("hide !find rows:" + fb);
             this.OnSelectNotThisFindRows(fb);
             OnHideSelectedRows();
         }
 
         public void OnShowNotThisFindRows(FindBase fb)
         {
-            ac.Info("show !find rows:" + fb);
+            Log.Info("show !find rows:" + fb);
             this.OnSelectNotThisFindRows(fb);
             OnShowSelectedRows();
         }
 
         public void OnDeleteNotThisFindRows(FindBase fb)
         {
-            ac.Info("delete !find rows:" + fb);
+            Log.Info("delete !find rows:" + fb);
             this.OnSelectNotThisFindRows(fb);
             OnDeleteSelectedRows(null, null);
         }
 
         public void OnBookmarkNotThisFindRows(FindBase fb, int index)
         {
-            ac.Info("bookmark !find rows:" + fb);
+            Log.Info("bookmark !find rows:" + fb);
             this.OnSelectNotThisFindRows(fb);
             OnAddBookmark(index);
             SelectCurrentRow();
@@ -690,35 +689,35 @@ namespace PatternViewer.View
 
         public void OnSelectAnyFindRows()
         {
-            ac.Info("select |find rows");
+            Log.Info("select |find rows");
             FindHelper fh = new FindHelper();
             fh.SelectAny(properties.Finds, DataSource);
         }
 
         public void OnHideAnyFindRows()
         {
-            ac.Info("hide |find rows");
+            Log.Info("hide |find rows");
             this.OnSelectAnyFindRows();
             OnHideSelectedRows();
         }
 
         public void OnShowAnyFindRows()
         {
-            ac.Info("show |find rows");
+            Log.Info("show |find rows");
             this.OnSelectAnyFindRows();
             OnShowSelectedRows();
         }
 
         public void OnDeleteAnyFindRows()
         {
-            ac.Info("delete |find rows");
+            Log.Info("delete |find rows");
             this.OnSelectAnyFindRows();
             OnDeleteSelectedRows(null, null);
         }
 
         public void OnBookmarkAnyFindRows(int index)
         {
-            ac.Info("bookmark |find rows");
+            Log.Info("bookmark |find rows");
             this.OnSelectAnyFindRows();
             OnAddBookmark(index);
             SelectCurrentRow();
@@ -726,35 +725,35 @@ namespace PatternViewer.View
 
         public void OnSelectNotAnyFindRows()
         {
-            ac.Info("select !|find rows");
+            Log.Info("select !|find rows");
             FindHelper fh = new FindHelper();
             fh.SelectNotAny(properties.Finds, DataSource);
         }
 
         public void OnHideNotAnyFindRows()
         {
-            ac.Info("hide !|find rows");
+            Log.Info("hide !|find rows");
             this.OnSelectNotAnyFindRows();
             OnHideSelectedRows();
         }
 
         public void OnShowNotAnyFindRows()
         {
-            ac.Info("show !|find rows");
+            Log.Info("show !|find rows");
             this.OnSelectNotAnyFindRows();
             OnShowSelectedRows();
         }
 
         public void OnDeleteNotAnyFindRows()
         {
-            ac.Info("delete !|find rows");
+            Log.Info("delete !|find rows");
             this.OnSelectNotAnyFindRows();
             OnDeleteSelectedRows(null, null);
         }
 
         public void OnBookmarkNotAnyFindRows(int index)
         {
-            ac.Info("bookmark !|find rows");
+            Log.Info("bookmark !|find rows");
             this.OnSelectNotAnyFindRows();
             OnAddBookmark(index);
             SelectCurrentRow();
@@ -762,7 +761,7 @@ namespace PatternViewer.View
 
         public void OnSelectCommonFindRows()
         {
-            ac.Info("select common find rows");
+            Log.Info("select common find rows");
             FindHelper fh = new FindHelper();
             fh.SelectCommon(properties.Finds, DataSource);
         }
@@ -801,7 +800,7 @@ namespace PatternViewer.View
 
         public override void OnDeleteSelectedRows(Object sender, RoutedEventArgs re)
         {
-            ac.Info("Delete rows");
+            Log.Info("Delete rows");
 
             Action<AsyncParam> updateAction = (AsyncParam p) =>
             {
@@ -840,7 +839,7 @@ namespace PatternViewer.View
 
         public void Dispose()
         {
-            ac.Info("Dispose" + this);
+            Log.Info("Dispose" + this);
             foreach (FindBase fb in properties.Finds)
             {
                 fb.View = null;
@@ -896,13 +895,13 @@ namespace PatternViewer.View
 
         public override void OnSelectHiddenRows(object sender, RoutedEventArgs e)
         {
-            ac.Info("Select hidden rows");
+            Log.Info("Select hidden rows");
             OnSelectHiddenRows();
         }
 
         public void OnCopyRowsWithFormating(object sender, RoutedEventArgs e)
         {
-            ac.Info("copy rows with formating");
+            Log.Info("copy rows with formating");
 
             if (DataSource.SelectedRowCount == 0)
                 return;
@@ -924,7 +923,7 @@ namespace PatternViewer.View
 
         public override void OnCopyRows(object sender, RoutedEventArgs e)
         {
-            ac.Info("copy rows");
+            Log.Info("copy rows");
 
             if (DataSource.SelectedRowCount == 0)
                 return;
@@ -945,7 +944,7 @@ namespace PatternViewer.View
 
         public override void OnCutRows(object sender, RoutedEventArgs e)
         {
-            ac.Info("cut rows");
+            Log.Info("cut rows");
 
             if (DataSource.SelectedRowCount == 0)
                 return;
@@ -963,14 +962,14 @@ namespace PatternViewer.View
         {
             if (!Clipboard.ContainsText())
                 return;
-            ac.Info("paste rows");
+            Log.Info("paste rows");
             string text = Clipboard.GetText();
             InsertRows(text);
         }
 
         public override void OnHideRows(object sender, RoutedEventArgs e)
         {
-            ac.Info("hide rows");
+            Log.Info("hide rows");
 
             OnHideSelectedRows();
         }
@@ -979,7 +978,7 @@ namespace PatternViewer.View
         {
             if (DataSource.Count == 0)
                 return;
-            ac.Info("Header clicked");
+            Log.Info("Header clicked");
             // Busy is set before the work is queued on the dispatcher. The finally block clears it
             // even if updating the display index fails.
             MainWindow.Default.Busy = true;

@@ -63,13 +63,13 @@ namespace PatternViewer.View {
         }
 
         public event VerticalScrollChanged VerticalScrollChangedEvent;
-        protected log4net.ILog ac;
+        protected log4net.ILog Log;
         protected PatternViewProperties properties;
         private PatternViewStatus status;
         private int lastVerticalScrollOffset;
 
         public PatternViewBase() {
-            ac = log4net.LogManager.GetLogger(GetType());
+            Log = log4net.LogManager.GetLogger(GetType());
             InitializeComponent();
             this.DataContext = null;
             properties = new PatternViewProperties();
@@ -86,7 +86,7 @@ namespace PatternViewer.View {
             // early, which keeps views that sync vertically from echoing each other.
             if (lastVerticalScrollOffset == (int)e.VerticalOffset) return;
             lastVerticalScrollOffset = (int)e.VerticalOffset;
-            if (VerticalScrollChangedEvent != null) VerticalScrollChangedEvent((IPatternView)this, (int)e.VerticalOffset);
+            if (VerticalScrollChangedEvent != null) VerticalScrollChangedEvent(this, (int)e.VerticalOffset);
         }
 
         public void SetVerticalScrollOffset(int offset) {
@@ -126,8 +126,8 @@ namespace PatternViewer.View {
 
         public MarkerBar CreateMarkerBar(IMarkable markable, string image, ContextMenu menu) {
             var markerBar = new MarkerBar(markable);
-            markable.View = (IPatternView)this;
-            markable.MarkerBar = (IMarkerBar)markerBar;
+            markable.View = this;
+            markable.MarkerBar = markerBar;
             markerBar.SetButtonImage(image);
             markerBar.SetContextMenu(menu);
             return markerBar;
@@ -149,8 +149,8 @@ namespace PatternViewer.View {
             return markerbars.Contains((MarkerBar)m);
         }
 
-        void MarkerHover(RowModel m, bool onMarker) {
-            status.HighlightRow = onMarker ? m : null;
+        void MarkerHover(RowModel marker, bool onMarker) {
+            status.HighlightRow = onMarker ? marker : null;
         }
 
         public void ClearMarkerBarPanel() {
@@ -192,8 +192,7 @@ namespace PatternViewer.View {
             // b.Name == "MinusImage".
             if (b != null && b.Name == "PlusImage" || b.Name == "MinusImage") {
                 DataRow r = VisualHelper.FindParent<DataRow>(b);
-                RowModel model = (RowModel)r.DataContext;
-                return model;
+                return (RowModel)r.DataContext;
             }
             return null;
         }
@@ -354,8 +353,7 @@ namespace PatternViewer.View {
 
         protected Xceed.Wpf.DataGrid.Views.TableViewScrollViewer ScrollViewer {
             get {
-                TableViewScrollViewer scroll = (TableViewScrollViewer)PatternViewer.Helper.VisualHelper.FindChild(grid, typeof(TableViewScrollViewer));
-                return scroll;
+                return (TableViewScrollViewer)PatternViewer.Helper.VisualHelper.FindChild(grid, typeof(TableViewScrollViewer));
             }
         }
 
@@ -381,8 +379,7 @@ namespace PatternViewer.View {
                     OnCurrentItemChanged();
                 }
             };
-            bool x = e.PropertyName == "CurrentItem";
-            if (x && !currentChangeScheduled) {
+            if (e.PropertyName == "CurrentItem" && !currentChangeScheduled) {
                 currentChangeScheduled = true;
                 Dispatcher.BeginInvoke(action);
             }
@@ -436,7 +433,7 @@ namespace PatternViewer.View {
         /// row again.
         /// </summary>
         private void OnBookmarkContextMenuClosed(object sender, RoutedEventArgs e) {
-            ac.Info("Bookmark context menu closed");
+            Log.Info("Bookmark context menu closed");
             ContextMenu cm = (ContextMenu)sender;
             RowModel model = (RowModel)cm.Tag;
             if(model != null) {
@@ -450,7 +447,7 @@ namespace PatternViewer.View {
         /// row that is already current, so the first click on a row only makes it current.
         /// </summary>
         private void CellClick(Object sender, RoutedEventArgs re) {
-            Action tmpAction = null;
+            Action beginEdit = null;
             MouseButtonEventArgs e = re as MouseButtonEventArgs;
             DataRow r = VisualHelper.FindParent<DataRow>((DependencyObject)sender);
             DataCell cell = (DataCell)sender;
@@ -459,7 +456,6 @@ namespace PatternViewer.View {
 
             if (cell.ParentColumn.FieldName == "Bookmark") {
                 if (e.ChangedButton == MouseButton.Right) {
-                    ContextMenu cm = (ContextMenu)FindResource("BookmarkContextMenu");
                     OpenBookmarkContextMenu(row, cell);
                     re.Handled = true;
                 }
@@ -495,16 +491,15 @@ namespace PatternViewer.View {
 
             if (r.IsCurrent) {
                 if (!cell.ParentColumn.ReadOnly && !cell.IsBeingEdited) {
-                    if (tmpAction == null) {
+                    if (beginEdit == null) {
                         // BeginEdit is deferred to the dispatcher so that the grid finishes
                         // handling the mouse down before the cell enters edit mode.
-                        tmpAction = delegate() {
+                        beginEdit = delegate() {
                             cell.BeginEdit();
                             editingCell = cell;
                         };
                     }
-                    var action = tmpAction;
-                    Dispatcher.BeginInvoke(action);
+                    Dispatcher.BeginInvoke(beginEdit);
                 }
             }
             else {
@@ -621,25 +616,22 @@ namespace PatternViewer.View {
         /// Otherwise it is shown from the Index property.
         /// </summary>
         public GridColumn CreateIndexColumn(DataGridCollectionView view, bool diff, bool isDetail, double width) {
-            GridColumn index = null;
+            GridColumn indexColumn = null;
             if (diff) {
                 Binding b1 = new Binding("Cells[0]");
-                index = new GridColumn("Cell" + 0, "Index", b1, ColumnInfo.IndexId);
+                indexColumn = new GridColumn("Cell" + 0, "Index", b1, ColumnInfo.IndexId);
             }
             else {
                 Binding b2 = new Binding("Index");
-                index = new GridColumn("Index", "Index", b2, ColumnInfo.IndexId);
+                indexColumn = new GridColumn("Index", "Index", b2, ColumnInfo.IndexId);
             }
-            index.IsMainColumn = true;
-            index.ReadOnly = true;
-            index.Width = width;
-            index.TitleTemplate = isDetail ? (DataTemplate)FindResource("DetailTitleTemplate") : (DataTemplate)this.FindResource("TitleTemplate");
-            object view2 = this.FindResource("IndexContentTemplate");
-           
-            index.CellContentTemplate =
-                (DataTemplate)view2;
-            index.ShowInColumnChooser = false;
-            return index;
+            indexColumn.IsMainColumn = true;
+            indexColumn.ReadOnly = true;
+            indexColumn.Width = width;
+            indexColumn.TitleTemplate = isDetail ? (DataTemplate)FindResource("DetailTitleTemplate") : (DataTemplate)this.FindResource("TitleTemplate");
+            indexColumn.CellContentTemplate = (DataTemplate)this.FindResource("IndexContentTemplate");
+            indexColumn.ShowInColumnChooser = false;
+            return indexColumn;
         }
 
         public GridColumn CreateNotesColumn(DataGridCollectionView view, bool isDetail, string title, double width) {
@@ -661,10 +653,7 @@ namespace PatternViewer.View {
             notesColumn.Title = notesColumn;
             notesColumn.Width = width;
             notesColumn.TitleTemplate = isDetail ? (DataTemplate)FindResource("NotesDetailTitleTemplate") : (DataTemplate)this.FindResource("NotesTitleTemplate");
-            object view2 = this.FindResource("NotesContentTemplate");
-          
-            notesColumn.CellContentTemplate =
-                (DataTemplate)view2;
+            notesColumn.CellContentTemplate = (DataTemplate)this.FindResource("NotesContentTemplate");
             return notesColumn;
         }
 
@@ -681,20 +670,20 @@ namespace PatternViewer.View {
             view.ItemProperties.Add(pd);
             Binding b = new Binding("Cells[" + cellIndex + "]");
             b.Mode = BindingMode.TwoWay;
-            GridColumn col1 = new GridColumn(
+            GridColumn column = new GridColumn(
                     "Cell" + cellIndex,
                     title, // Sets title of column
                      b,
                     id);
 
-            col1.ReadOnly = readOnly;
-            col1.TitleTemplate = isDetail ? (DataTemplate)this.FindResource("DetailTitleTemplate") : (DataTemplate)this.FindResource("TitleTemplate");
-            col1.Width = width;
-            col1.TextWrapping = TextWrap;
+            column.ReadOnly = readOnly;
+            column.TitleTemplate = isDetail ? (DataTemplate)this.FindResource("DetailTitleTemplate") : (DataTemplate)this.FindResource("TitleTemplate");
+            column.Width = width;
+            column.TextWrapping = TextWrap;
 
-            col1.CellContentTemplate =
+            column.CellContentTemplate =
                 (DataTemplate)this.FindResource("CellContentTemplate");
-            return col1;
+            return column;
         }
 
         #endregion
@@ -838,9 +827,10 @@ namespace PatternViewer.View {
         /// changes.
         /// </summary>
         public void ResetFilter() {
-            DataGridCollectionView view2 = (DataGridCollectionView)grid.ItemsSource;
-            if (view2 != null) {
-                view2.Filter = new Predicate<object>(ContainsFilter);
+            DataGridCollectionView view = (DataGridCollectionView)grid.ItemsSource;
+            if (view != null) {
+                view.Filter = new Predicate<object>(ContainsFilter);
+
             }
         }
 

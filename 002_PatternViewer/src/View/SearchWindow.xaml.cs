@@ -207,12 +207,12 @@ namespace PatternViewer.View
             AddFind(set,"");
         }
 
-        private void Remove(TreeView view, ObservableCollection<FindBase> sets)
+        private void Remove(TreeView tree, ObservableCollection<FindBase> sets)
         {
-            Find find = view.SelectedItem as Find;
-            FindSet set = view.SelectedItem as FindSet;
-            string a = find==null ? set.Name :find.Name;
-            if (MessageBoxResult.Yes==MessageBox.Show(this, "Delete " + a + " ?", "Confirm Delete", MessageBoxButton.YesNo, MessageBoxImage.Exclamation))
+            Find find = tree.SelectedItem as Find;
+            FindSet set = tree.SelectedItem as FindSet;
+            string name = find==null ? set.Name :find.Name;
+            if (MessageBoxResult.Yes==MessageBox.Show(this, "Delete " + name + " ?", "Confirm Delete", MessageBoxButton.YesNo, MessageBoxImage.Exclamation))
             {
                 if (set == null)
                 {
@@ -240,10 +240,10 @@ namespace PatternViewer.View
             Remove(tvSavedFinds, MainWindow.Default.SavedSearches);
         }
 
-        private static void UpDown(TreeView view,ObservableCollection<FindBase> sets, bool up)
+        private static void UpDown(TreeView tree,ObservableCollection<FindBase> sets, bool up)
         {
-            Find find = view.SelectedItem as Find;
-            FindBase set = view.SelectedItem as FindBase;
+            Find find = tree.SelectedItem as Find;
+            FindBase set = tree.SelectedItem as FindBase;
             int step = up ? -1 : 1;
             if (find != null && find.Parent!=null)
             {
@@ -330,12 +330,12 @@ namespace PatternViewer.View
             }
             ConfigHelper.Default.SaveSearches(MainWindow.Default.SavedSearches);
 
-            PatternViewer.Model.Action a = new PatternViewer.Model.Action(()=>
+            PatternViewer.Model.Action applyAction = new PatternViewer.Model.Action(()=>
             {
                 view.ApplyFindChanges(finds);
                 ConfigHelper.Default.SaveMRUFiles(MainWindow.Default.MRUFiles);
             });
-            this.Dispatcher.BeginInvoke(a,null);
+            this.Dispatcher.BeginInvoke(applyAction,null);
             return true;
         }
 
