@@ -55,7 +55,7 @@ namespace PatternViewer.Helper
         /// PropertyName value equals. For example, if "Find-1" and "Find-2" exist, it returns
         /// "Find-3".
         /// </summary>
-        public static string GetUnitqueName<T>(ObservableCollection<T> col, string prefix, string PropertyName)
+        public static string GetUniqueName<T>(ObservableCollection<T> col, string prefix, string PropertyName)
         {
             int counter = 0;
             bool found = false;

@@ -74,7 +74,7 @@ namespace PatternViewer.View
         private void btAddColumnSet_Click(object sender, RoutedEventArgs e)
         {
             ColumnSet set = new ColumnSet();
-            set.Name = Util.GetUnitqueName<ColumnSet>(columnSets, "Columns", "Name");
+            set.Name = Util.GetUniqueName<ColumnSet>(columnSets, "Columns", "Name");
             set.Columns.Add(ObjectHelper.Clone(ColumnInfo.DefaultColumn));
             set.Columns.Add(ObjectHelper.Clone(ColumnInfo.Notes));
             columnSets.Add(set);
@@ -88,7 +88,7 @@ namespace PatternViewer.View
         {
             ColumnSet set = tvColumns.SelectedItem as ColumnSet ?? GetParent((ColumnInfo)tvColumns.SelectedItem);
             ColumnInfo column = new ColumnInfo();
-            column.Title = Util.GetUnitqueName<ColumnInfo>(set.Columns, "Column", "Title");
+            column.Title = Util.GetUniqueName<ColumnInfo>(set.Columns, "Column", "Title");
             column.Exp.Type = Exp.ExpType.RegularExpression;
             set.Columns.Insert(set.Columns.Count - 2, column);
             new VisualHelper().SetSelectedItem(set, column, this.tvColumns);

@@ -181,7 +181,7 @@ namespace PatternViewer.View
         private void btAddVariableSet_Click(object sender, RoutedEventArgs e)
         {
             VariableSet newVariableSet = new VariableSet();
-            newVariableSet.Name = Util.GetUnitqueName<VariableSet>(variableSets, "Group", "Name");
+            newVariableSet.Name = Util.GetUniqueName<VariableSet>(variableSets, "Group", "Name");
             variableSets.Add(newVariableSet);
             new VisualHelper().SetSelectedItem(null, newVariableSet, this.tvVariables);
         }
