@@ -642,16 +642,6 @@ namespace PatternViewer.View
             }
         }
 
-        private TabItem GetTab(string header)
-        {
-            foreach (TabItem ti in Tabs)
-            {
-                if (ti.Header.Equals(header))
-                    return ti;
-            }
-            return null;
-        }
-
         #endregion
 
 
